@@ -221,6 +221,7 @@ public class GameManager : Singleton<GameManager>
 
 
 			PlayerPrefs.SetInt("levelCompleted", l);
+			StartCoroutine(loadVicScene());
 		}
 	}
 

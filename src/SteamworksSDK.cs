@@ -426,11 +426,9 @@ public class SteamworksSDK : MonoBehaviour, INetworkSDK {
      */
     public void SetReady(bool toSet) {
         if(toSet) {
-            // This key uses a capital "Ready", while the join and leave code writes lowercase
-            // "ready". MyReady reads "Ready".
-            SteamMatchmaking.SetLobbyMemberData(currentLobby, "Ready", "t");
+            SteamMatchmaking.SetLobbyMemberData(currentLobby, "ready", "t");
         } else {
-            SteamMatchmaking.SetLobbyMemberData(currentLobby, "Ready", "f");
+            SteamMatchmaking.SetLobbyMemberData(currentLobby, "ready", "f");
         }
     }
 
@@ -493,7 +491,7 @@ public class SteamworksSDK : MonoBehaviour, INetworkSDK {
      */
     public bool MyReady {
         get {
-            return SteamMatchmaking.GetLobbyMemberData(currentLobby, myId, "Ready").CompareTo("t") == 0;
+            return SteamMatchmaking.GetLobbyMemberData(currentLobby, myId, "ready").CompareTo("t") == 0;
         }
     }
 

@@ -34,6 +34,10 @@ public class TeleportLocalPlayer : MonoBehaviour {
                 Singleton<PlayerManager>.instance.HideAllAvatars();
             }
             local.teleportPlayer(target);
+            if (Singleton<GameManager>.instance)
+            {
+                Singleton<GameManager>.instance.eventsConfig.OnTeleport.Invoke();
+            }
         }
         else
         {

@@ -1,0 +1,78 @@
+// Stand-in for the Unity engine: input (a device held by InputDevice's setters), key codes and the cursor.
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+
+namespace UnityEngine
+{
+    public enum KeyCode
+    {
+        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
+        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+        UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276
+    }
+
+    public enum CursorLockMode { None = 0, Locked = 1, Confined = 2 }
+
+    public static class Cursor
+    {
+        public static CursorLockMode lockState { get; set; }
+        public static bool visible { get; set; } = true;
+    }
+
+    // Held controls and their one-frame edges, keyed by "k:<KeyCode>", "m:<button>" or "b:<name>".
+    public static class InputDevice
+    {
+        internal static readonly HashSet<string> held = new HashSet<string>(), down = new HashSet<string>(), up = new HashSet<string>();
+        internal static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
+
+        public static void SetKey(KeyCode key, bool isDown) { Set("k:" + key, isDown); }
+        public static void SetMouseButton(int button, bool isDown) { Set("m:" + button, isDown); }
+        public static void SetButton(string name, bool isDown) { Set("b:" + name, isDown); }
+        public static void SetAxis(string name, float value) { axes[name] = value; }
+
+        public static void ReleaseAll()
+        {
+            foreach (string c in new List<string>(held)) Set(c, false);
+            axes.Clear();
+        }
+
+        static void Set(string control, bool isDown)
+        {
+            if (isDown ? held.Add(control) : held.Remove(control)) (isDown ? down : up).Add(control);
+        }
+
+        [ModuleInitializer]
+        internal static void Hook()
+        {
+            EngineHooks.EndFrame += () => { down.Clear(); up.Clear(); };
+            EngineHooks.Reset += () =>
+            {
+                held.Clear(); down.Clear(); up.Clear(); axes.Clear();
+                Cursor.lockState = CursorLockMode.None;
+                Cursor.visible = true;
+            };
+        }
+    }
+
+    public static class Input
+    {
+        public static bool GetKey(KeyCode key) { return InputDevice.held.Contains("k:" + key); }
+        public static bool GetKeyDown(KeyCode key) { return InputDevice.down.Contains("k:" + key); }
+        public static bool GetKeyUp(KeyCode key) { return InputDevice.up.Contains("k:" + key); }
+        public static bool GetMouseButton(int button) { return InputDevice.held.Contains("m:" + button); }
+        public static bool GetMouseButtonDown(int button) { return InputDevice.down.Contains("m:" + button); }
+        public static bool GetMouseButtonUp(int button) { return InputDevice.up.Contains("m:" + button); }
+        public static bool GetButton(string name) { return InputDevice.held.Contains("b:" + name); }
+        public static bool GetButtonDown(string name) { return InputDevice.down.Contains("b:" + name); }
+        public static bool GetButtonUp(string name) { return InputDevice.up.Contains("b:" + name); }
+
+        public static float GetAxis(string name)
+        {
+            float v;
+            return InputDevice.axes.TryGetValue(name, out v) ? v : 0f;
+        }
+
+        public static float GetAxisRaw(string name) { return GetAxis(name); }
+    }
+}
