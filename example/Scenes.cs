@@ -98,20 +98,23 @@ public static class Scenes
             Languages = languages.buttons.AddComponent<LangSlider>();
             Languages.filenames = new[] { "English", "Deutsch" };
             Languages.langNames = new[] { "EN.json", "DE.json" };
+            Button(languages.buttons, Languages.Next);
         }
 
         LobbyUI = new GameObject("LobbyUI").AddComponent<LobbyUIManager>();
         LobbyUI.lobbyBrowserPanel = Obj("LobbyBrowser", LobbyUI.transform, 0, 1.5f, 3);
-        LobbyUI.lobbyBrowserPanel.AddComponent<TextMesh>().text = "Lobbies";
-        GameObject message = Obj("Message", LobbyUI.lobbyBrowserPanel.transform, 0, -0.3f, 0);
+        // The browser's title line, which also shows why creating or joining a lobby failed.
+        GameObject message = Obj("Message", LobbyUI.lobbyBrowserPanel.transform);
         message.AddComponent<TextMesh>();
         LobbyUI.messageText = message.AddComponent<LocalizedTextMesh>();
+        LobbyUI.messageText.key = "Lobby.Title";
         LobbyUI.lobbyPanel = Obj("LobbyPanel", LobbyUI.transform, 0, 1.5f, 3);
         GameObject level = Obj("Level", LobbyUI.lobbyPanel.transform);
         level.AddComponent<TextMesh>();
         Levels = LobbyUI.levelSlider = level.AddComponent<LevelSlider>();
         Levels.levels = new[] { Room };
         Levels.textValues = new[] { "The Study" };
+        Button(level, Levels.Next);
         LobbyUI.lobbyPanel.SetActive(false);
         LobbyUI.OnLeaveLobby.AddPersistentListener<bool>(LobbyUI.lobbyBrowserPanel.SetActive, true);
         LobbyUI.OnLeaveLobby.AddPersistentListener<bool>(LobbyUI.lobbyPanel.SetActive, false);
@@ -208,12 +211,27 @@ public static class Scenes
         Spawner.item = SpawnItemPrefab;
         spawner.GetComponent<NetworkSpawner>().netID = 19;
 
+        GameObject resetSpace = Obj("ResetSpace", null, 0, -3, 0);
+        resetSpace.tag = "resetSpace";
+        Box(resetSpace, 40, 2, 40, true);
+
         GameObject screen = Obj("VideoScreen", null, 0, 2, 3.5f);
         screen.AddComponent<VideoPlayerRuntimeCreator>().video = new VideoClip { name = "intro" };
         GameObject screenLight = Obj("ScreenLight", screen.transform);
         screenLight.AddComponent<Light>();
         screenLight.SetActive(false);
         screen.AddComponent<VideoPlayerListener>().OnPlayVideo.AddPersistentListener<bool>(screenLight.SetActive, true);
+    }
+
+    // A lobby button that the crosshair or the VR laser uses; it changes local settings only, so it
+    // sends nothing.
+    static void Button(GameObject go, UnityAction onUse)
+    {
+        Box(go, 0.6f, 0.2f, 0.05f);
+        InteractableUsable button = go.AddComponent<InteractableUsable>();
+        button.isUsable = true;
+        button.OnUse.AddPersistentListener(onUse);
+        go.GetComponent<NetworkUsable>().suspendNetwork = true;
     }
 
     static GameObject BuildDesktopPlayer()
@@ -282,6 +300,10 @@ public static class Scenes
         right.flashlight = Obj("Flashlight", right.transform);
         right.flashlight.AddComponent<Light>();
         right.flashlight.SetActive(false);
+        GameObject laser = Obj("Laser", right.transform);
+        RaytraceInteract pointer = laser.AddComponent<RaytraceInteract>();
+        pointer.myUI = laser.AddComponent<LineRenderer>();
+        right.OnTriggerPressed.AddPersistentListener(pointer.Trigger);
         return root;
     }
 

@@ -13,6 +13,16 @@ public class LobbyUIManager : Singleton<LobbyUIManager>
     public LevelSlider levelSlider;
     public LocalizedTextMesh messageText;
 
+    void Start()
+    {
+        // Back from a game the lobby is still joined, so the lobby panel shows again.
+        if (NetworkManager.instance && NetworkManager.instance.GetInLobby())
+        {
+            LobbyJoined();
+            SetLevel(NetworkManager.instance.GetLevel());
+        }
+    }
+
     public void LobbyJoined()
     {
         lobbyBrowserPanel.SetActive(false);

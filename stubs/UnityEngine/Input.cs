@@ -20,10 +20,12 @@ namespace UnityEngine
         public static bool visible { get; set; } = true;
     }
 
-    // Held controls and their one-frame edges, keyed by "k:<KeyCode>", "m:<button>" or "b:<name>".
+    // Held controls, keyed by "k:<KeyCode>", "m:<button>" or "b:<name>", and their edges with the frame count
+    // at the change: an edge is seen during the next frame only (whether set between frames or inside one).
     public static class InputDevice
     {
-        internal static readonly HashSet<string> held = new HashSet<string>(), down = new HashSet<string>(), up = new HashSet<string>();
+        internal static readonly HashSet<string> held = new HashSet<string>();
+        internal static readonly Dictionary<string, int> down = new Dictionary<string, int>(), up = new Dictionary<string, int>();
         internal static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 
         public static void SetKey(KeyCode key, bool isDown) { Set("k:" + key, isDown); }
@@ -39,13 +41,27 @@ namespace UnityEngine
 
         static void Set(string control, bool isDown)
         {
-            if (isDown ? held.Add(control) : held.Remove(control)) (isDown ? down : up).Add(control);
+            if (isDown ? held.Add(control) : held.Remove(control)) (isDown ? down : up)[control] = Time.frameCount;
+        }
+
+        internal static bool Edge(Dictionary<string, int> edges, string control)
+        {
+            int frame;
+            return edges.TryGetValue(control, out frame) && frame + 1 == Time.frameCount;
+        }
+
+        static void Prune(Dictionary<string, int> edges)
+        {
+            foreach (KeyValuePair<string, int> e in new List<KeyValuePair<string, int>>(edges))
+            {
+                if (e.Value + 1 <= Time.frameCount) edges.Remove(e.Key);
+            }
         }
 
         [ModuleInitializer]
         internal static void Hook()
         {
-            EngineHooks.EndFrame += () => { down.Clear(); up.Clear(); };
+            EngineHooks.EndFrame += () => { Prune(down); Prune(up); };
             EngineHooks.Reset += () =>
             {
                 held.Clear(); down.Clear(); up.Clear(); axes.Clear();
@@ -58,14 +74,14 @@ namespace UnityEngine
     public static class Input
     {
         public static bool GetKey(KeyCode key) { return InputDevice.held.Contains("k:" + key); }
-        public static bool GetKeyDown(KeyCode key) { return InputDevice.down.Contains("k:" + key); }
-        public static bool GetKeyUp(KeyCode key) { return InputDevice.up.Contains("k:" + key); }
+        public static bool GetKeyDown(KeyCode key) { return InputDevice.Edge(InputDevice.down, "k:" + key); }
+        public static bool GetKeyUp(KeyCode key) { return InputDevice.Edge(InputDevice.up, "k:" + key); }
         public static bool GetMouseButton(int button) { return InputDevice.held.Contains("m:" + button); }
-        public static bool GetMouseButtonDown(int button) { return InputDevice.down.Contains("m:" + button); }
-        public static bool GetMouseButtonUp(int button) { return InputDevice.up.Contains("m:" + button); }
+        public static bool GetMouseButtonDown(int button) { return InputDevice.Edge(InputDevice.down, "m:" + button); }
+        public static bool GetMouseButtonUp(int button) { return InputDevice.Edge(InputDevice.up, "m:" + button); }
         public static bool GetButton(string name) { return InputDevice.held.Contains("b:" + name); }
-        public static bool GetButtonDown(string name) { return InputDevice.down.Contains("b:" + name); }
-        public static bool GetButtonUp(string name) { return InputDevice.up.Contains("b:" + name); }
+        public static bool GetButtonDown(string name) { return InputDevice.Edge(InputDevice.down, "b:" + name); }
+        public static bool GetButtonUp(string name) { return InputDevice.Edge(InputDevice.up, "b:" + name); }
 
         public static float GetAxis(string name)
         {

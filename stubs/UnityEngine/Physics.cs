@@ -112,8 +112,7 @@ namespace UnityEngine
             Vector3 s = WorldScale();
             float r = radius * Math.Max(Math.Abs(s.x), Math.Abs(s.z));
             float h = Math.Max(height * Math.Abs(s.y) * 0.5f, r);
-            BoxAt(center, new Vector3(1, 1, 1), out min, out max);
-            Vector3 c = (min + max) * 0.5f;
+            Vector3 c = transform.position + new Vector3(center.x * s.x, center.y * s.y, center.z * s.z);
             min = c - new Vector3(r, h, r);
             max = c + new Vector3(r, h, r);
         }
