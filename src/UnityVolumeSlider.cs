@@ -7,7 +7,7 @@ using UnityEngine.Audio;
 /// full volume.
 /// </summary>
 public class UnityVolumeSlider : MonoBehaviour {
-	int value = 0;
+	int value = 10;
 	public AudioMixer myMixer;
 	float defaultValue = 0;
 	public string floatName = "VoiceVolume";
@@ -18,7 +18,8 @@ public class UnityVolumeSlider : MonoBehaviour {
 		myMixer.GetFloat(floatName, out defaultValue);
 		
 		int read = PlayerPrefs.GetInt(floatName, -1);
-		// -1 means no saved value: 0 is stored, but the mixer and label keep their current state.
+		// -1 means no saved value: full volume (10) is stored, and the mixer and label keep their
+		// current state.
 		if(read == -1)
 		{
 			PlayerPrefs.SetInt(floatName, value);

@@ -25,23 +25,31 @@ namespace UnityEngine
             new Resolution { width = 1920, height = 1080, refreshRate = 60 },
         };
 
-        public static int width { get; private set; } = 1920;
-        public static int height { get; private set; } = 1080;
+        // The player keeps the last screen size in PlayerPrefs and starts with it, as Unity's does.
+        static int? w, h;
+        public static int width { get { Restore(); return w.Value; } }
+        public static int height { get { Restore(); return h.Value; } }
+        static void Restore()
+        {
+            if (w == null) { w = PlayerPrefs.GetInt("Screenmanager Resolution Width", 1920); h = PlayerPrefs.GetInt("Screenmanager Resolution Height", 1080); }
+        }
         public static bool fullScreen { get; set; } = true;
         public static Resolution[] resolutions { get { return (Resolution[])modes.Clone(); } }
         public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
 
         public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate = 0)
         {
-            Screen.width = width;
-            Screen.height = height;
+            w = width;
+            h = height;
             fullScreen = fullscreen;
+            PlayerPrefs.SetInt("Screenmanager Resolution Width", width);
+            PlayerPrefs.SetInt("Screenmanager Resolution Height", height);
         }
 
         [ModuleInitializer]
         internal static void Hook()
         {
-            EngineHooks.Reset += () => { SetResolution(1920, 1080, true); QualitySettings.Reset(); XR.XRSettings.enabled = true; };
+            EngineHooks.Reset += () => { w = h = null; fullScreen = true; QualitySettings.Reset(); XR.XRSettings.enabled = true; };
         }
     }
 
@@ -49,19 +57,31 @@ namespace UnityEngine
     {
         // Very Low, Low, Medium, High, Very High, Ultra: each level's anti-aliasing.
         static readonly int[] levelAntiAliasing = { 0, 0, 0, 2, 4, 8 };
-        static int level = 5;
+        // Like the screen size, the level is kept in PlayerPrefs and read back at first use.
+        static int? level;
+        static int aa;
 
-        public static int antiAliasing { get; set; } = 8;
+        public static int antiAliasing { get { GetQualityLevel(); return aa; } set { GetQualityLevel(); aa = value; } }
 
-        public static int GetQualityLevel() { return level; }
+        public static int GetQualityLevel()
+        {
+            if (level == null) Apply(PlayerPrefs.GetInt("UnityGraphicsQuality", 5));
+            return level.Value;
+        }
 
         public static void SetQualityLevel(int index, bool applyExpensiveChanges = true)
         {
-            level = Math.Clamp(index, 0, levelAntiAliasing.Length - 1);
-            antiAliasing = levelAntiAliasing[level];
+            Apply(index);
+            PlayerPrefs.SetInt("UnityGraphicsQuality", level.Value);
         }
 
-        internal static void Reset() { SetQualityLevel(5); }
+        static void Apply(int index)
+        {
+            level = Math.Clamp(index, 0, levelAntiAliasing.Length - 1);
+            aa = levelAntiAliasing[level.Value];
+        }
+
+        internal static void Reset() { level = null; }
     }
 
     public static class PlayerPrefs
