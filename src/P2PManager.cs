@@ -89,9 +89,9 @@ public class P2PManager : Singleton<P2PManager> {
         }
     }
     public void StopSendingData() {
-        // Clearing the flag ends the send loop after its current wait.
+        // Stops the running send loop at once, so a restart never leaves two loops sending.
         sendMyDataBool = false;
-        StopCoroutine(sendMyData());
+        StopAllCoroutines();
     }
 
     /// <summary>
