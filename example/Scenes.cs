@@ -237,6 +237,7 @@ public static class Scenes
     static GameObject BuildDesktopPlayer()
     {
         GameObject root = new GameObject("DesktopPlayer");
+        root.tag = "TeleportAreaPlayer";   // the player's collider that PlayerTrigger areas fire for
         FirstPersonController fpc = root.AddComponent<FirstPersonController>();
         CharacterController body = root.GetComponent<CharacterController>();
         body.center = new Vector3(0, 0.4f, 0);   // feet 0.5 below the body, as PlayerManager spawns it

@@ -1,0 +1,450 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Steamworks;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using UnityEngine.Video;
+using Valve.VR;
+using Xunit;
+
+public class RoomTests
+{
+    const int TimeNet = 10, DigitNet = 11, KeyNet = 17, ChallengeNet = 3;
+    static GameManager GM => Scenes.RoomManager;
+    static int Scene => SceneManager.GetActiveScene().buildIndex;
+    static playerWrapper Me => PlayerManager.instance.GetLocalPlayer();
+    const string KeyHint = "Look for the key that fits this lock.";
+
+    // Own lobby with a remote member, then the room (or another build index) started.
+    static RemotePeer Host(bool vr = false, Action setup = null, int level = Scenes.Room, Action build = null)
+    {
+        World.Lobby(vr);
+        if (build != null) Loop.RegisterScene(level, build);
+        RemotePeer peer = new RemotePeer("Rival");
+        peer.JoinLobby((CSteamID)typeof(SteamworksSDK).GetField("currentLobby", BindingFlags.NonPublic | BindingFlags.Instance)
+            .GetValue(World.Net.GetComponent<SteamworksSDK>()));
+        Loop.Step(3);
+        setup?.Invoke();
+        World.Net.SetLevel(level);
+        World.Net.ToggleReady();
+        Assert.True(Loop.RunUntil(() => Scene == level && Me != null, 3f));
+        Loop.Step(2);
+        return peer;
+    }
+
+    // Joins a lobby the remote peer owns; the peer then starts the room.
+    static RemotePeer Guest(bool challenge)
+    {
+        World.Boot();
+        RemotePeer peer = new RemotePeer("Rival");
+        CSteamID lobby = peer.CreateLobby(new Dictionary<string, string> { { "level", "2" }, { "HintsOn", "t" }, { "challengeMode", challenge ? "t" : "f" } });
+        World.Net.JoinLobby(lobby.m_SteamID);
+        Assert.True(Loop.RunUntil(() => World.Net.GetInLobby(), 2f));
+        peer.SetLobbyData(lobby, "gameStarted", "t");
+        Assert.True(Loop.RunUntil(() => Scene == Scenes.Room && Me != null, 3f));
+        Loop.Step(2);
+        return peer;
+    }
+
+    static void Send(RemotePeer peer, int header, byte[] payload)
+    {
+        peer.Send(BitConverter.GetBytes(header).Concat(payload).ToArray());
+        Loop.Step(2);
+    }
+
+    static byte[] Ints(params int[] v) => v.SelectMany(BitConverter.GetBytes).ToArray();
+    static byte[] TimeMsg(float t) => new byte[] { 1 }.Concat(BitConverter.GetBytes(t)).ToArray();
+    static List<byte[]> Got(RemotePeer peer, int header) => peer.Received.Where(p => BitConverter.ToInt32(p, 0) == header).ToList();
+    static int[] IntsOf(byte[] p) => Enumerable.Range(0, (p.Length - 4) / 4).Select(i => BitConverter.ToInt32(p, 4 + 4 * i)).ToArray();
+
+    static Func<int> Count(UnityEvent e)
+    {
+        int n = 0;
+        e.AddListener(() => n++);
+        return () => n;
+    }
+
+    static void Press(Action<bool> set)
+    {
+        set(true);
+        Loop.Step();
+        set(false);
+        Loop.Step();
+    }
+
+    static void Challenge() => World.Net.ToggleChallengeMode();
+
+    static void SolveDigits()
+    {
+        for (int i = 0; i < Scenes.Solution.Length; i++)
+            for (int n = 0; n < Scenes.Solution[i]; n++)
+                Scenes.DigitWheels[i].StartUsing(null);
+    }
+
+    static string Digits() => string.Concat(Scenes.Display.texts.Select(t => t.text));
+
+    [Fact]
+    public void TimerCountsDownTakesReceivedTimeAndTheOwnerBroadcastsEachMinute()
+    {
+        RemotePeer peer = Host();
+        Assert.Equal("29:59", GM.getTime());
+        Send(peer, TimeNet, TimeMsg(1740.5f));
+        Assert.Empty(Got(peer, TimeNet));
+        Loop.RunSeconds(1.5f);
+        byte[] sent = Assert.Single(Got(peer, TimeNet));
+        Assert.Equal(1, sent[4]);
+        Assert.InRange(BitConverter.ToSingle(sent, 5), 1739f, 1740f);
+        Send(peer, TimeNet, TimeMsg(125.7f));
+        Assert.Equal("02:05", GM.getTime());
+    }
+
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void TimeOutFiresOnceOnlyInTimeMode(bool timeMode)
+    {
+        Host(setup: () => { if (!timeMode) World.Net.ToggleTime(); });
+        Func<int> timeOuts = Count(GM.eventsConfig.OnTimeOut);
+        GM.setTime(0.05f);
+        Loop.RunSeconds(1f);
+        Assert.Equal(timeMode ? 1 : 0, timeOuts());
+    }
+
+    [Fact]
+    public void MenuHintIsShownOnThePanelAndSentToTheOthers()
+    {
+        RemotePeer peer = Host();
+        Func<int> hints = Count(GM.eventsConfig.OnHintRecieved);
+        Press(on => InputDevice.SetButton("Pause", on));
+        Press(on => InputDevice.SetButton("Use", on));
+        Press(on => InputDevice.SetButton("Pause", on));
+        string hint = "The digits of the lock are written somewhere in the room.";
+        Assert.Equal(hint, GM.getHint());
+        Assert.Equal(1, hints());
+        Assert.Equal(new byte[5], Got(peer, TimeNet).Single().Skip(4));
+        Press(on => InputDevice.SetKey(KeyCode.H, on));
+        Text panel = Me.GetComponentInChildren<hintGetter>().GetComponent<Text>();
+        Assert.Equal(hint + "\nNext Hint: 60 seconds", panel.text);
+
+        Assert.False(GM.requestNewHint());   // cooldown
+        Send(peer, TimeNet, new byte[] { 0 }.Concat(BitConverter.GetBytes(1)).ToArray());
+        Assert.Equal(KeyHint, GM.getHint());
+        Assert.Equal(2, hints());
+    }
+
+    [Theory]
+    [InlineData(false, false, true)]
+    [InlineData(true, false, false)]
+    [InlineData(true, true, true)]
+    public void OnlyTheOwnerOrChallengersGetHintsAndOnlyTheOwnerSendsTime(bool guest, bool challenge, bool given)
+    {
+        RemotePeer peer = guest ? Guest(challenge) : Host(setup: challenge ? Challenge : null);
+        Assert.Equal(given, GM.requestNewHint());
+        Assert.Equal(given && !challenge, Got(peer, TimeNet).Any(p => p[4] == 0));
+        Send(peer, TimeNet, TimeMsg(1741f));
+        Loop.RunSeconds(1.5f);
+        Assert.Equal(!guest, Got(peer, TimeNet).Any(p => p[4] == 1));
+    }
+
+    [Fact]
+    public void HintsOffRefusesAndSolvedLocksAreSkipped()
+    {
+        Host(setup: () => World.Net.ToggleHints());
+        Assert.False(GM.requestNewHint());
+        World.Net.ToggleHints();
+        SolveDigits();
+        Assert.True(GM.requestNewHint());
+        Assert.Equal(KeyHint, GM.getHint());
+    }
+
+    [Fact]
+    public void TipIsLocalizedShownOnceHiddenAndSubtitlesTurnOnForGerman()
+    {
+        World.Room();
+        GameObject box = Me.GetComponentInChildren<tipGetter>(true).gameObject;
+        Text text = box.GetComponent<Text>();
+        Assert.False(box.activeSelf);
+        Assert.False(text.enabled);
+        GM.onGameTip("Room.Lock.Key.Hint");
+        Assert.True(box.activeSelf);
+        Assert.Equal(" " + KeyHint + "\n", text.text);
+        GM.OnTipOff();
+        Assert.False(box.activeSelf);
+        box.SetActive(true);
+        Assert.Equal("", text.text);
+
+        Scenes.Languages.Next();
+        Assert.True(text.enabled);
+        Assert.Equal(1, PlayerPrefs.GetInt("subtitles", 0));
+        GM.onGameTip("Room.Lock.Key.Hint");
+        Assert.Equal(" Suche den Schlüssel, der in dieses Schloss passt.\n", text.text);
+    }
+
+    [Fact]
+    public void WinRaisesVictoryRecordsHintsAndMinutesAndReturnsAfterTheDelay()
+    {
+        RemotePeer peer = Host();
+        Func<int> wins = Count(GM.eventsConfig.OnVictory);
+        Assert.True(GM.requestNewHint());
+        Loop.RunSeconds(6f);
+        SolveDigits();
+        Assert.Equal(1, wins());
+        Assert.Equal(1, World.Net.hintsUsed);
+        Assert.InRange(World.Net.timeLeft, 0.09f, 0.12f);
+        Assert.Equal(1, PlayerPrefs.GetInt("levelCompleted", -1));
+        Assert.Contains("CC_TIME", SteamStandIn.StoredAchievements);
+        Assert.DoesNotContain("CC_MASTER", SteamStandIn.SetAchievements);
+        Loop.RunSeconds(2.8f);
+        Assert.Equal(Scenes.Room, Scene);
+        Assert.True(Loop.RunUntil(() => Scene == Scenes.Lobby, 0.5f));
+    }
+
+    [Fact]
+    public void LoseRaisesDefeatAndReturnsAfterFourSeconds()
+    {
+        World.Room();
+        Func<int> losses = Count(GM.eventsConfig.OnDefeat);
+        GM.Lose();
+        Assert.Equal(1, losses());
+        Loop.RunSeconds(3.8f);
+        Assert.Equal(Scenes.Room, Scene);
+        Assert.True(Loop.RunUntil(() => Scene == Scenes.Lobby, 0.5f));
+    }
+
+    [Theory]
+    [InlineData(1, null, 0)]
+    [InlineData(2, "CC_TIME", 1)]
+    [InlineData(4, "CC_PACK", 2)]
+    [InlineData(6, "CC_RUIN", 3)]
+    public void WinAchievementAndLevelFollowTheSceneIndex(int index, string achievement, int level)
+    {
+        Host(level: index, build: Room);
+        SolveDigits();
+        Assert.Equal(level, PlayerPrefs.GetInt("levelCompleted", -1));
+        Assert.Equal(new[] { "CC_MASTER", achievement }.Where(a => a != null), SteamStandIn.StoredAchievements.OrderBy(a => a));
+    }
+
+    static readonly Action Room = () => typeof(Scenes).GetMethod("BuildRoom", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void FiveLocksInHintOrderWithoutAHintGiveSkilled(bool hintBetween)
+    {
+        LockDigit[] extra = null;
+        Host(level: 3, build: () =>
+        {
+            Room();
+            extra = Enumerable.Range(0, 5).Select(_ => new GameObject().AddComponent<LockDigit>()).ToArray();
+            foreach (LockDigit l in extra) l.solution = new[] { 1 };
+            GM.roomConfig.locksInHintOrder = extra.Select(l => l.gameObject).Append(Scenes.DigitLock.gameObject).ToArray();
+        });
+        for (int i = 0; i < 5; i++)
+        {
+            extra[i].nextDigit(0);
+            if (i == 1 && hintBetween)
+            {
+                Loop.RunSeconds(1.1f);
+                Assert.True(GM.requestNewHint());
+            }
+        }
+        Loop.RunSeconds(1.1f);
+        Assert.Equal(!hintBetween, SteamStandIn.StoredAchievements.Contains("CC_SKILLED"));
+    }
+
+    [Fact]
+    public void ChallengeProgressIsSentReceivedAndTipped()
+    {
+        RemotePeer peer = Host(setup: Challenge);
+        ChallengeManager cm = ChallengeManager.instance;
+        Assert.Equal(new[] { 0, 0 }, cm.progress);
+        SolveDigits();
+        Assert.Equal(1, cm.localProgress);
+        Assert.Equal(new[] { 1 }, IntsOf(Got(peer, ChallengeNet).Single()));
+        Text tip = Me.GetComponentInChildren<tipGetter>(true).GetComponent<Text>();
+        Send(peer, ChallengeNet, Ints(12));
+        Assert.Equal(" Rival is 52% done\n", tip.text);
+        Assert.Equal(52, cm.getBestPercentage());
+        Assert.False(cm.lost);
+        Send(peer, ChallengeNet, Ints(23));
+        Assert.True(cm.lost);
+    }
+
+    [Fact]
+    public void ChallengeIgnoresUnknownSendersAndNegativeProgress()
+    {
+        RemotePeer peer = Host(setup: Challenge);
+        ChallengeManager cm = ChallengeManager.instance;
+        Send(peer, ChallengeNet, Ints(-4));
+        Send(new RemotePeer("Stranger"), ChallengeNet, Ints(20));
+        Assert.Equal(new[] { 0, 0 }, cm.progress);
+        Assert.Equal(0, cm.getBestPercentage());
+        Assert.Equal("", GM.getTip());
+    }
+
+    [Fact]
+    public void DigitWheelsStepTheDisplayOpenTheLockAndSyncIt()
+    {
+        RemotePeer peer = Host();
+        FirstPersonController fpc = Me.GetComponent<FirstPersonController>();
+        Func<int> wins = Count(GM.eventsConfig.OnVictory);
+        for (int i = 0; i < 3; i++)
+        {
+            Aim(fpc, Scenes.DigitWheels[i].transform.position);
+            for (int n = 0; n < Scenes.Solution[i]; n++)
+                Press(on => InputDevice.SetMouseButton(0, on));
+        }
+        Assert.Equal("123", Digits());
+        Assert.True(Scenes.DigitLock.done());
+        Assert.Equal(1, wins());
+        Assert.Equal(new[] { 1, 2, 3 }, IntsOf(Got(peer, DigitNet).Last()));
+    }
+
+    [Fact]
+    public void DigitLockWrapsAndAppliesRemoteDigitsWithoutEchoing()
+    {
+        RemotePeer peer = Host();
+        Send(peer, DigitNet, Ints(9, 0, 0));
+        Assert.Equal("900", Digits());
+        Scenes.DigitLock.nextDigit(0);
+        Assert.Equal("000", Digits());
+        int sent = Got(peer, DigitNet).Count;
+        Send(peer, DigitNet, Ints(1, 2, 3));
+        Assert.True(Scenes.DigitLock.done());
+        Assert.Equal(sent, Got(peer, DigitNet).Count);
+    }
+
+    [Fact]
+    public void KeyEnteringTheLockIsAcceptedSyncedAndOpensIt()
+    {
+        RemotePeer peer = Host();
+        Scenes.Grabbable.transform.position = Scenes.KeyLock.transform.position;
+        Loop.RunSeconds(0.1f);
+        Assert.False(Scenes.KeyLock.done());
+        Scenes.Key.transform.position = Scenes.KeyLock.transform.position;
+        Loop.RunSeconds(0.1f);
+        Assert.True(Scenes.KeyLock.done());
+        Assert.Equal(new[] { 0, Scenes.KeyID }, IntsOf(Got(peer, KeyNet).Single()));
+    }
+
+    [Fact]
+    public void RemoteKeyOpensTheLockOnlyWithTheMatchingID()
+    {
+        RemotePeer peer = Host();
+        Send(peer, KeyNet, Ints(0, Scenes.KeyID + 1));
+        Send(peer, KeyNet, Ints(1, Scenes.KeyID));
+        Assert.False(Scenes.KeyLock.done());
+        Send(peer, KeyNet, Ints(0, Scenes.KeyID));
+        Assert.True(Scenes.KeyLock.done());
+        Assert.Empty(Got(peer, KeyNet));
+    }
+
+    [Fact]
+    public void TeleportAreaEventsRunOnceOnEntering()
+    {
+        World.Room();
+        UnityEvent[] areas = { new UnityEvent(), new UnityEvent(), new UnityEvent() };
+        GM.OnTeleportEvents = areas;
+        Func<int>[] runs = areas.Select(Count).ToArray();
+        GM.OnTeleportArea(1);
+        GM.OnTeleportArea(1);
+        GM.OnTeleportArea(3);
+        GM.OnTeleportArea(-1);
+        Assert.Equal(new[] { 0, 1, 0 }, runs.Select(r => r()));
+        GM.OnTeleportArea(2);
+        GM.OnTeleportArea(1);
+        Assert.Equal(new[] { 0, 2, 1 }, runs.Select(r => r()));
+    }
+
+    [Fact]
+    public void SolvedLockOpensTheExitAreaToTouchpadWalking()
+    {
+        World.Room(vr: true);
+        Transform rig = Me.transform;
+        SteamVR_Controller.Device left = SteamVR_Controller.Input(Scenes.LeftDevice);
+        left.SetAxis(new Vector2(0, 1));
+        left.SetTouch(EVRButtonId.k_EButton_SteamVR_Touchpad, true);
+        Loop.RunSeconds(6f);
+        Assert.InRange(rig.position.z, 3.9f, 4.6f);
+        SolveDigits();
+        Loop.RunSeconds(1.5f);
+        Assert.True(rig.position.z > 5.5f, "z " + rig.position.z);
+    }
+
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void TeleportMovesTheLocalPlayerStopsItHidesOthersAndRaisesOnTeleport(bool vr)
+    {
+        Host(vr);
+        Transform player = Me.transform;
+        if (vr)
+        {
+            SteamVR_Controller.Device left = SteamVR_Controller.Input(Scenes.LeftDevice);
+            Press(on => left.SetPress(EVRButtonId.k_EButton_A, on));
+            player.GetComponentInChildren<HeightAdjust>().Right();
+            Press(on => left.SetPress(EVRButtonId.k_EButton_A, on));
+        }
+        Func<int> teleports = Count(GM.eventsConfig.OnTeleport);
+        TeleportLocalPlayer tp = new GameObject("Teleporter").AddComponent<TeleportLocalPlayer>();
+        tp.target = tp.transform;
+        tp.transform.position = new Vector3(2, 0, -1);
+        tp.stopMovement = tp.hideOthers = true;
+        tp.Trigger();
+        Assert.Equal(1, teleports());
+        Assert.Equal(new Vector3(2, vr ? 0.1f : 0.5f, -1).ToString(), player.position.ToString());
+        if (vr) Assert.False(player.GetComponentInChildren<Valve.VR.InteractionSystem.Teleport>().enabled);
+        else Assert.False(player.GetComponent<FirstPersonController>().moving);
+        FirstPersonController other = UnityEngine.Object.FindObjectsOfType<FirstPersonController>().Single(f => !f.isLocalPlayer);
+        Assert.False(other.Avatar.activeSelf);
+    }
+
+    [Fact]
+    public void PlayerTriggerFiresForThePlayerOnly()
+    {
+        World.Room();
+        PlayerTrigger trigger = new GameObject("Area").AddComponent<PlayerTrigger>();
+        trigger.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+        Func<int> fired = Count(trigger.OnTrigger);
+        trigger.transform.position = Scenes.Grabbable.transform.position;
+        Loop.RunSeconds(0.1f);
+        Assert.Equal(0, fired());
+        trigger.transform.position = Me.transform.position;
+        Loop.RunSeconds(0.1f);
+        Assert.Equal(1, fired());
+    }
+
+    [Fact]
+    public void PlayVideoReachesThePlayerAndTheScreenWhichBuildsItsPlayerOnce()
+    {
+        World.Room();
+        GameObject screen = World.Find<VideoPlayerRuntimeCreator>().gameObject;
+        GM.PlayVideo();
+        GM.PlayVideo();
+        Assert.True(Me.GetComponentInChildren<VideoPlayer>(true).gameObject.activeSelf);
+        Assert.True(screen.transform.Find("ScreenLight").gameObject.activeSelf);
+        VideoPlayer v = Assert.Single(screen.GetComponents<VideoPlayer>());
+        Assert.Equal("intro", v.clip.name);
+        Assert.True(v.isPlaying);
+    }
+
+    static void Aim(FirstPersonController fpc, Vector3 target)
+    {
+        Transform cam = Camera.main.transform;
+        Vector3 d = target - cam.position;
+        float yaw = Mathf.Atan2(d.x, d.z) * Mathf.Rad2Deg;
+        float pitch = -Mathf.Atan2(d.y, Mathf.Sqrt(d.x * d.x + d.z * d.z)) * Mathf.Rad2Deg;
+        InputDevice.SetAxis("Mouse X", Signed(yaw - fpc.transform.eulerAngles.y) / fpc.getSensitivity());
+        InputDevice.SetAxis("Mouse Y", -Signed(pitch - cam.localEulerAngles.x) / fpc.getSensitivity());
+        Loop.Step();
+        InputDevice.SetAxis("Mouse X", 0);
+        InputDevice.SetAxis("Mouse Y", 0);
+        Loop.RunSeconds(0.1f);
+    }
+
+    static float Signed(float angle) => (angle % 360 + 540) % 360 - 180;
+}
