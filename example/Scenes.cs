@@ -353,6 +353,9 @@ public static class Scenes
     {
         OptionsMenu omc = Obj("OptionsMenu", parent, 0, 0.1f, 0.1f).AddComponent<OptionsMenu>();
         omc.actualObject = Obj("Menu", omc.transform);
+        EventOnFunctions shown = omc.actualObject.AddComponent<EventOnFunctions>();
+        shown.Enabled.AddPersistentListener(omc.Show);
+        shown.Disabled.AddPersistentListener(omc.Hide);
         if (vr)
         {
             omc.actualObject.AddComponent<PauseTeleport>();
