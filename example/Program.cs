@@ -152,7 +152,7 @@ public static class Program
     }
 
     // Turns the body (Mouse X) and the camera (Mouse Y) in one frame so the crosshair is on target.
-    static void Aim(FirstPersonController fpc, Vector3 target)
+    public static void Aim(FirstPersonController fpc, Vector3 target)
     {
         Transform cam = Camera.main.transform;
         Vector3 d = target - cam.position;

@@ -23,18 +23,7 @@ public class DesktopTests
     static void Key(KeyCode key, int times = 1) { for (int i = 0; i < times; i++) Hold(on => InputDevice.SetKey(key, on)); }
     static void Axis(string axis, float value, int frames = 1) => Hold(on => InputDevice.SetAxis(axis, on ? value : 0), frames);
 
-    static void Aim(Vector3 target)
-    {
-        Vector3 d = target - Cam.position;
-        float s = Fpc.getSensitivity();
-        InputDevice.SetAxis("Mouse X", Signed(Mathf.Atan2(d.x, d.z) * Mathf.Rad2Deg - Fpc.transform.eulerAngles.y) / s);
-        InputDevice.SetAxis("Mouse Y", Signed(Mathf.Atan2(d.y, new Vector2(d.x, d.z).magnitude) * Mathf.Rad2Deg + Cam.localEulerAngles.x) / s);
-        Loop.Step();
-        InputDevice.ReleaseAll();
-        Loop.RunSeconds(0.1f);
-    }
-
-    static float Signed(float angle) => (angle % 360 + 540) % 360 - 180;
+    static void Aim(Vector3 target) => Program.Aim(Fpc, target);
 
     static Rect? Drawn(string texture)
     {

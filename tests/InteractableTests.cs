@@ -43,18 +43,8 @@ public class InteractableTests
     static Transform RemoteHand(RemotePeer peer, bool left = false) =>
         PlayerManager.instance.GetPlayer(peer.Id.m_SteamID).GetComponentsInChildren<handFinder>().First(h => h.isLeft == left).transform;
 
-    static void Aim(Transform target)
-    {
-        FirstPersonController fpc = PlayerManager.instance.GetLocalPlayer().GetComponent<FirstPersonController>();
-        Vector3 e = Quaternion.LookRotation(target.position - Camera.main.transform.position).eulerAngles;
-        InputDevice.SetAxis("Mouse X", Signed(e.y - fpc.transform.eulerAngles.y) / fpc.getSensitivity());
-        InputDevice.SetAxis("Mouse Y", -Signed(e.x - Camera.main.transform.localEulerAngles.x) / fpc.getSensitivity());
-        Loop.Step();
-        Mouse(0);
-        Loop.RunSeconds(0.1f);
-    }
-
-    static float Signed(float angle) => (angle % 360 + 540) % 360 - 180;
+    static void Aim(Transform target) =>
+        Program.Aim(PlayerManager.instance.GetLocalPlayer().GetComponent<FirstPersonController>(), target.position);
     static void Mouse(float y) { InputDevice.SetAxis("Mouse X", 0); InputDevice.SetAxis("Mouse Y", y); }
     static void Press(string button, bool on = true) { InputDevice.SetButton(button, on); Loop.Step(); }
     static void Tap(string button) { Press(button); Press(button, false); }

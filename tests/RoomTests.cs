@@ -294,7 +294,7 @@ public class RoomTests
         Func<int> wins = Count(GM.eventsConfig.OnVictory);
         for (int i = 0; i < 3; i++)
         {
-            Aim(fpc, Scenes.DigitWheels[i].transform.position);
+            Program.Aim(fpc, Scenes.DigitWheels[i].transform.position);
             for (int n = 0; n < Scenes.Solution[i]; n++)
                 Press(on => InputDevice.SetMouseButton(0, on));
         }
@@ -432,19 +432,4 @@ public class RoomTests
         Assert.True(v.isPlaying);
     }
 
-    static void Aim(FirstPersonController fpc, Vector3 target)
-    {
-        Transform cam = Camera.main.transform;
-        Vector3 d = target - cam.position;
-        float yaw = Mathf.Atan2(d.x, d.z) * Mathf.Rad2Deg;
-        float pitch = -Mathf.Atan2(d.y, Mathf.Sqrt(d.x * d.x + d.z * d.z)) * Mathf.Rad2Deg;
-        InputDevice.SetAxis("Mouse X", Signed(yaw - fpc.transform.eulerAngles.y) / fpc.getSensitivity());
-        InputDevice.SetAxis("Mouse Y", -Signed(pitch - cam.localEulerAngles.x) / fpc.getSensitivity());
-        Loop.Step();
-        InputDevice.SetAxis("Mouse X", 0);
-        InputDevice.SetAxis("Mouse Y", 0);
-        Loop.RunSeconds(0.1f);
-    }
-
-    static float Signed(float angle) => (angle % 360 + 540) % 360 - 180;
 }
