@@ -226,8 +226,7 @@ namespace Steamworks
         public static bool RequestLobbyData(CSteamID steamIDLobby)
         {
             if (!steamIDLobby.IsValid()) return false;
-            byte found = (byte)(SteamStandIn.Find(steamIDLobby) != null ? 1 : 0);
-            SteamStandIn.Post(new LobbyDataUpdate_t { m_ulSteamIDLobby = steamIDLobby.m_SteamID, m_ulSteamIDMember = steamIDLobby.m_SteamID, m_bSuccess = found });
+            SteamStandIn.Post(new LobbyDataUpdate_t());
             return true;
         }
     }

@@ -7,11 +7,9 @@ namespace Steamworks
     public class RemotePeer
     {
         public readonly CSteamID Id;
-        public readonly string PersonaName;
 
         public RemotePeer(string personaName)
         {
-            PersonaName = personaName;
             Id = new CSteamID(SteamStandIn.NewUser(personaName));
         }
 
@@ -42,7 +40,7 @@ namespace Steamworks
 
         public void InviteLocalUser(CSteamID lobby)
         {
-            SteamStandIn.Post(new GameLobbyJoinRequested_t { m_steamIDLobby = lobby, m_steamIDFriend = Id });
+            SteamStandIn.Post(new GameLobbyJoinRequested_t { m_steamIDLobby = lobby });
         }
 
         /// <summary>The packets the local user sent to this peer, in order.</summary>

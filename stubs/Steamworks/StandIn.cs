@@ -42,10 +42,6 @@ namespace Steamworks
 
         public static bool VoiceRecording { get { return recording; } }
         public static void FeedMicrophone(byte[] pcm) { Microphone.AddRange(pcm); }
-        public static void SetDlcInstalled(uint appId, bool installed)
-        {
-            if (installed) Dlc.Add(appId); else Dlc.Remove(appId);
-        }
 
         public static void Reset()
         {
@@ -101,21 +97,21 @@ namespace Steamworks
         private static void TellLocal(LobbyRecord l, ulong user, EChatMemberStateChange change)
         {
             if (user == LocalUserId || !l.Members.Contains(LocalUserId)) return;
-            Post(new LobbyChatUpdate_t { m_ulSteamIDLobby = l.Id, m_ulSteamIDUserChanged = user, m_ulSteamIDMakingChange = user, m_rgfChatMemberStateChange = (uint)change });
-            DataChanged(l, l.Id);
+            Post(new LobbyChatUpdate_t { m_ulSteamIDUserChanged = user, m_rgfChatMemberStateChange = (uint)change });
+            DataChanged(l);
         }
 
-        internal static void DataChanged(LobbyRecord l, ulong member)
+        internal static void DataChanged(LobbyRecord l)
         {
             if (l.Members.Contains(LocalUserId))
-                Post(new LobbyDataUpdate_t { m_ulSteamIDLobby = l.Id, m_ulSteamIDMember = member, m_bSuccess = 1 });
+                Post(new LobbyDataUpdate_t());
         }
 
         internal static bool SetData(LobbyRecord l, ulong user, string key, string value)
         {
             if (l == null || l.Owner != user) return false;
             l.Data[key] = value;
-            DataChanged(l, l.Id);
+            DataChanged(l);
             return true;
         }
 
@@ -125,7 +121,7 @@ namespace Steamworks
             Dictionary<string, string> d;
             if (!l.MemberData.TryGetValue(user, out d)) l.MemberData[user] = d = new Dictionary<string, string>();
             d[key] = value;
-            DataChanged(l, user);
+            DataChanged(l);
             return true;
         }
 

@@ -11,7 +11,6 @@ namespace Steamworks
         public CSteamID(ulong id) { m_SteamID = id; }
         public bool IsValid() { return m_SteamID != 0; }
         public static explicit operator CSteamID(ulong value) { return new CSteamID(value); }
-        public static explicit operator ulong(CSteamID id) { return id.m_SteamID; }
         public static bool operator ==(CSteamID x, CSteamID y) { return x.m_SteamID == y.m_SteamID; }
         public static bool operator !=(CSteamID x, CSteamID y) { return !(x == y); }
         public bool Equals(CSteamID other) { return m_SteamID == other.m_SteamID; }
@@ -24,8 +23,6 @@ namespace Steamworks
     {
         public uint m_AppId;
         public AppId_t(uint value) { m_AppId = value; }
-        public static explicit operator AppId_t(uint value) { return new AppId_t(value); }
-        public static explicit operator uint(AppId_t id) { return id.m_AppId; }
         public override string ToString() { return m_AppId.ToString(); }
     }
 
@@ -67,70 +64,46 @@ namespace Steamworks
 
     public struct LobbyCreated_t
     {
-        public const int k_iCallback = 513;
         public EResult m_eResult;
         public ulong m_ulSteamIDLobby;
     }
 
     public struct LobbyEnter_t
     {
-        public const int k_iCallback = 504;
         public ulong m_ulSteamIDLobby;
-        public uint m_rgfChatPermissions;
-        public bool m_bLocked;
         public uint m_EChatRoomEnterResponse;
     }
 
     public struct LobbyDataUpdate_t
     {
-        public const int k_iCallback = 505;
-        public ulong m_ulSteamIDLobby;
-        public ulong m_ulSteamIDMember;
-        public byte m_bSuccess;
     }
 
     public struct LobbyChatUpdate_t
     {
-        public const int k_iCallback = 506;
-        public ulong m_ulSteamIDLobby;
         public ulong m_ulSteamIDUserChanged;
-        public ulong m_ulSteamIDMakingChange;
         public uint m_rgfChatMemberStateChange;
     }
 
     public struct LobbyChatMsg_t
     {
-        public const int k_iCallback = 507;
-        public ulong m_ulSteamIDLobby;
-        public ulong m_ulSteamIDUser;
-        public byte m_eChatEntryType;
-        public uint m_iChatID;
     }
 
     public struct LobbyMatchList_t
     {
-        public const int k_iCallback = 510;
         public uint m_nLobbiesMatching;
     }
 
     public struct LobbyKicked_t
     {
-        public const int k_iCallback = 512;
-        public ulong m_ulSteamIDLobby;
-        public ulong m_ulSteamIDAdmin;
-        public byte m_bKickedDueToDisconnect;
     }
 
     public struct GameLobbyJoinRequested_t
     {
-        public const int k_iCallback = 333;
         public CSteamID m_steamIDLobby;
-        public CSteamID m_steamIDFriend;
     }
 
     public struct P2PSessionRequest_t
     {
-        public const int k_iCallback = 1202;
         public CSteamID m_steamIDRemote;
     }
 

@@ -26,12 +26,6 @@ namespace UnityEngine
             for (int i = 0; i < data.Length; i++) this.data[(offsetSamples * channels + i) % this.data.Length] = data[i];
             return true;
         }
-
-        public bool GetData(float[] data, int offsetSamples)
-        {
-            for (int i = 0; i < data.Length; i++) data[i] = this.data[(offsetSamples * channels + i) % this.data.Length];
-            return true;
-        }
     }
 
     // Media components that play on enable (AudioSource, VideoPlayer): the core sends OnEnable only to

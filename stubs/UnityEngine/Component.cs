@@ -12,18 +12,13 @@ namespace UnityEngine
 
         public GameObject gameObject { get { return m_GameObject; } }
         public Transform transform { get { return m_GameObject.m_Transform; } }
-        public string tag { get { return m_GameObject.tag; } set { m_GameObject.tag = value; } }
         public bool CompareTag(string tag) { return m_GameObject.CompareTag(tag); }
 
-        public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
         public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
-        public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return m_GameObject.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
         public T GetComponentInParent<T>(bool includeInactive = false) { return m_GameObject.GetComponentInParent<T>(includeInactive); }
         public T[] GetComponentsInParent<T>(bool includeInactive = false) { return m_GameObject.GetComponentsInParent<T>(includeInactive); }
-        public void SendMessage(string methodName, SendMessageOptions options) { m_GameObject.SendMessage(methodName, null, options); }
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { m_GameObject.SendMessage(methodName, value, options); }
     }
 
     public class Behaviour : Component
@@ -53,8 +48,6 @@ namespace UnityEngine
         [NonSerialized] internal bool m_EnableCalled;
         [NonSerialized] internal bool m_Started;
 
-        public static void print(object message) { Debug.Log(message); }
-
         /// <summary>Runs the routine at once up to its first yield, then after Update each frame.</summary>
         public Coroutine StartCoroutine(IEnumerator routine)
         {
@@ -63,22 +56,11 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
                 return null;
             }
-            Coroutine co = new Coroutine { owner = this, routine = routine };
+            Coroutine co = new Coroutine { owner = this };
             co.stack.Push(routine);
             World.coroutines.Add(co);
             Coroutines.Advance(co);
             return co;
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine co in World.coroutines)
-                if ((object)co.owner == this && co.routine == routine) co.done = true;
-        }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null && (object)routine.owner == this) routine.done = true;
         }
 
         public void StopAllCoroutines()
@@ -92,10 +74,6 @@ namespace UnityEngine
         {
             World.invokes.Add(new World.PendingInvoke { owner = this, method = methodName, due = Time.time + time });
         }
-
-        public void CancelInvoke() { World.invokes.RemoveAll(i => (object)i.owner == this); }
-        public void CancelInvoke(string methodName) { World.invokes.RemoveAll(i => (object)i.owner == this && i.method == methodName); }
-        public bool IsInvoking(string methodName) { return World.invokes.Exists(i => (object)i.owner == this && i.method == methodName); }
     }
 
     /// <summary>Finds messages by name (private or public, most-derived declaration) and sends them, logging exceptions.</summary>

@@ -8,7 +8,6 @@ namespace UnityEngine.Events
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
 
     [Serializable]
     public abstract class UnityEventBase
@@ -27,8 +26,6 @@ namespace UnityEngine.Events
         [NonSerialized] internal List<Delegate> m_Listeners = new List<Delegate>();
 
         public int GetPersistentEventCount() { return m_PersistentCalls.Count; }
-
-        public void RemoveAllListeners() { m_Listeners.Clear(); }
 
         /// <summary>Stand-in only: a call the inspector would hold.</summary>
         public void AddPersistentListener(UnityAction call) { AddPersistent(call, false, null); }
@@ -77,25 +74,5 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction call) { m_Listeners.Add(call); }
         public void RemoveListener(UnityAction call) { m_Listeners.Remove(call); }
         public void Invoke() { InvokeAll(null); }
-    }
-
-    [Serializable]
-    public class UnityEvent<T0> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0> call) { m_Listeners.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { m_Listeners.Remove(call); }
-        /// <summary>Stand-in only: a persistent call that receives the event's argument.</summary>
-        public void AddPersistentListener(UnityAction<T0> call) { AddPersistent(call, false, null); }
-        public void Invoke(T0 arg0) { InvokeAll(new object[] { arg0 }); }
-    }
-
-    [Serializable]
-    public class UnityEvent<T0, T1> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0, T1> call) { m_Listeners.Add(call); }
-        public void RemoveListener(UnityAction<T0, T1> call) { m_Listeners.Remove(call); }
-        /// <summary>Stand-in only: a persistent call that receives the event's arguments.</summary>
-        public void AddPersistentListener(UnityAction<T0, T1> call) { AddPersistent(call, false, null); }
-        public void Invoke(T0 arg0, T1 arg1) { InvokeAll(new object[] { arg0, arg1 }); }
     }
 }

@@ -25,13 +25,7 @@ namespace UnityEngine
             World.Register(this);
         }
 
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (Type t in components) AddComponent(t);
-        }
-
         public Transform transform { get { return m_Transform; } }
-        public GameObject gameObject { get { return this; } }
         public int layer { get { return m_Layer; } set { m_Layer = value; } }
         public string tag { get { return m_Tag; } set { m_Tag = value; } }
         public bool CompareTag(string tag) { return m_Tag == tag; }
@@ -64,14 +58,6 @@ namespace UnityEngine
             foreach (GameObject go in World.objects.ToArray())
                 if (!go.m_Destroyed && go.m_Tag == tag && go.activeInHierarchy) return go;
             return null;
-        }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            List<GameObject> list = new List<GameObject>();
-            foreach (GameObject go in World.objects.ToArray())
-                if (!go.m_Destroyed && go.m_Tag == tag && go.activeInHierarchy) list.Add(go);
-            return list.ToArray();
         }
 
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
@@ -159,8 +145,6 @@ namespace UnityEngine
                 if (Collect(child.m_GameObject, includeInactive, list, firstOnly) && firstOnly) return true;
             return false;
         }
-
-        public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 
         /// <summary>Calls the named method on every script of this object (disabled ones too); none on an inactive object.</summary>
         public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)

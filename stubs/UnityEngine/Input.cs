@@ -33,12 +33,6 @@ namespace UnityEngine
         public static void SetButton(string name, bool isDown) { Set("b:" + name, isDown); }
         public static void SetAxis(string name, float value) { axes[name] = value; }
 
-        public static void ReleaseAll()
-        {
-            foreach (string c in new List<string>(held)) Set(c, false);
-            axes.Clear();
-        }
-
         static void Set(string control, bool isDown)
         {
             if (isDown ? held.Add(control) : held.Remove(control)) (isDown ? down : up)[control] = Time.frameCount;
@@ -75,8 +69,6 @@ namespace UnityEngine
     {
         public static bool GetKey(KeyCode key) { return InputDevice.held.Contains("k:" + key); }
         public static bool GetKeyDown(KeyCode key) { return InputDevice.Edge(InputDevice.down, "k:" + key); }
-        public static bool GetKeyUp(KeyCode key) { return InputDevice.Edge(InputDevice.up, "k:" + key); }
-        public static bool GetMouseButton(int button) { return InputDevice.held.Contains("m:" + button); }
         public static bool GetMouseButtonDown(int button) { return InputDevice.Edge(InputDevice.down, "m:" + button); }
         public static bool GetMouseButtonUp(int button) { return InputDevice.Edge(InputDevice.up, "m:" + button); }
         public static bool GetButton(string name) { return InputDevice.held.Contains("b:" + name); }

@@ -10,7 +10,6 @@ namespace UnityEngine
     {
         public static float frameTime = 1f / 60f;
         public static bool Running { get; internal set; } = true;
-        public static int frame { get { return Time.frameCount; } }
 
         static readonly Dictionary<int, Action> scenes = new Dictionary<int, Action>();
         static double now, fixedNow;
@@ -64,7 +63,7 @@ namespace UnityEngine
             SceneManager.ClearHandlers();
             SceneManager.pendingIndex = -1; SceneManager.pendingOp = null; SceneManager.activeIndex = -1;
             now = fixedNow = 0;
-            Time.time = 0; Time.deltaTime = 0; Time.fixedTime = 0; Time.frameCount = 0; Time.fixedDeltaTime = 0.02f;
+            Time.time = 0; Time.deltaTime = 0; Time.frameCount = 0; Time.fixedDeltaTime = 0.02f;
             frameTime = 1f / 60f;
             building = makingAsset = 0;
             Application.targetFrameRate = -1;
@@ -90,7 +89,7 @@ namespace UnityEngine
             while (fixedNow + fdt <= now + 1e-6)
             {
                 fixedNow += fdt;
-                Time.fixedTime = Time.time = (float)fixedNow;
+                Time.time = (float)fixedNow;
                 Time.deltaTime = fdt;
                 Broadcast("FixedUpdate");
                 Hook(EngineHooks.AfterFixedUpdate);

@@ -8,15 +8,11 @@ namespace UnityEngine.AI
     public struct NavMeshHit
     {
         public Vector3 position { get; set; }
-        public float distance { get; set; }
-        public int mask { get; set; }
         public bool hit { get; set; }
     }
 
     public static class NavMesh
     {
-        public const int AllAreas = -1;
-
         public static int GetAreaFromName(string areaName)
         {
             int area;
@@ -34,7 +30,7 @@ namespace UnityEngine.AI
                 float d = (p - sourcePosition).magnitude;
                 if (d > best) continue;
                 best = d;
-                hit = new NavMeshHit { position = p, distance = d, mask = 1 << b.area, hit = true };
+                hit = new NavMeshHit { position = p, hit = true };
             }
             return hit.hit;
         }

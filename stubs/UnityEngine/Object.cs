@@ -37,27 +37,17 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object
         {
-            return (T)Serialization.Instantiate(original, null, false, null, null);
+            return (T)Serialization.Instantiate(original, null, null, null);
         }
 
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
-            return (T)Serialization.Instantiate(original, parent, false, null, null);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-        {
-            return (T)Serialization.Instantiate(original, parent, worldPositionStays, null, null);
+            return (T)Serialization.Instantiate(original, parent, null, null);
         }
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
-            return (T)Serialization.Instantiate(original, null, false, position, rotation);
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            return (T)Serialization.Instantiate(original, parent, true, position, rotation);
+            return (T)Serialization.Instantiate(original, null, position, rotation);
         }
 
         /// <summary>Destroys the object (a GameObject with its children, or a component) at the end of the frame.</summary>
@@ -67,12 +57,6 @@ namespace UnityEngine
             if (obj is Transform) { Debug.LogError("Destroying the transform component is not allowed."); return; }
             obj.m_DestroyPending = true;
             World.pendingDestroys.Add(obj);
-        }
-
-        public static void DestroyImmediate(Object obj)
-        {
-            if (IsNull(obj)) return;
-            World.DestroyNow(obj);
         }
 
         public static void DontDestroyOnLoad(Object target)

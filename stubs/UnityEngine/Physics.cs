@@ -92,9 +92,6 @@ namespace UnityEngine
     {
         public Collider collider { get; internal set; }
         public Vector3 point { get; internal set; }
-        public Vector3 normal { get; internal set; }
-        public Vector3 moveDirection { get; internal set; }
-        public GameObject gameObject { get { return collider.gameObject; } }
     }
 
     public class CharacterController : Collider
@@ -169,11 +166,10 @@ namespace UnityEngine
                 max[axis] += m;
                 if (hitCol != null)
                 {
-                    float[] n = new float[3], p = new float[3];
-                    n[axis] = normal;
+                    float[] p = new float[3];
                     for (int k = 0; k < 3; k++) p[k] = (min[k] + max[k]) * 0.5f;
                     p[axis] = normal > 0f ? min[axis] : max[axis];
-                    hits.Add(new ControllerColliderHit { collider = hitCol, point = Physics.V(p), normal = Physics.V(n), moveDirection = motion.normalized });
+                    hits.Add(new ControllerColliderHit { collider = hitCol, point = Physics.V(p) });
                 }
             }
             Vector3 moved = Physics.V(move);
@@ -192,20 +188,13 @@ namespace UnityEngine
     public class Collision
     {
         public Collider collider { get; internal set; }
-        public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
         public GameObject gameObject { get { return collider.gameObject; } }
-        public Transform transform { get { Rigidbody rb = rigidbody; return rb != null ? rb.transform : collider.transform; } }
-        public Vector3 relativeVelocity { get; internal set; }
     }
 
     public struct RaycastHit
     {
-        public Vector3 point { get; set; }
         public Vector3 normal { get; set; }
-        public float distance { get; set; }
         public Collider collider { get; internal set; }
-        public Transform transform { get { return collider != null ? collider.transform : null; } }
-        public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
     }
 
     public static class Physics
@@ -264,7 +253,7 @@ namespace UnityEngine
                 Vector3 normal = V(n);
                 best = tEnter;
                 found = true;
-                hitInfo = new RaycastHit { point = origin + dirV * tEnter - normal * radius, normal = normal, distance = tEnter, collider = c };
+                hitInfo = new RaycastHit { normal = normal, collider = c };
             }
             return found;
         }
@@ -352,10 +341,8 @@ namespace UnityEngine
                 }
                 else if (!known)
                 {
-                    Vector3 va = a.attachedRigidbody != null ? a.attachedRigidbody.velocity : Vector3.zero;
-                    Vector3 vb = b.attachedRigidbody != null ? b.attachedRigidbody.velocity : Vector3.zero;
-                    Send(a, "OnCollisionEnter", new Collision { collider = b, relativeVelocity = va - vb });
-                    Send(b, "OnCollisionEnter", new Collision { collider = a, relativeVelocity = vb - va });
+                    Send(a, "OnCollisionEnter", new Collision { collider = b });
+                    Send(b, "OnCollisionEnter", new Collision { collider = a });
                 }
             }
             contacts = now;

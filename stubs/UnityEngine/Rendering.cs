@@ -11,7 +11,6 @@ namespace UnityEngine
     {
         public float fieldOfView = 60f;
         public float nearClipPlane = 0.3f;
-        public float farClipPlane = 1000f;
 
         public static Camera main
         {
@@ -120,49 +119,35 @@ namespace UnityEngine
     {
         Vector3[] positions = { new Vector3(0, 0, 0), new Vector3(0, 0, 1) };
 
-        public int positionCount
-        {
-            get { return positions.Length; }
-            set { Array.Resize(ref positions, value); }
-        }
-
         public void SetPosition(int index, Vector3 position)
         {
             if (index < 0 || index >= positions.Length) { Debug.LogError("LineRenderer.SetPosition index out of bounds!"); return; }
             positions[index] = position;
         }
-
-        public Vector3 GetPosition(int index) { return positions[index]; }
     }
 
     public class Light : Behaviour
     {
         public float intensity = 1f;
         public float spotAngle = 30f;
-        public float range = 10f;
-        public Color color = Color.white;
     }
 
     [RequireComponent(typeof(MeshRenderer))]
     public class TextMesh : Component
     {
         public string text = "";
-        public Color color = Color.white;
         public int fontSize;
     }
 
     public class Animator : Behaviour
     {
-        [NonSerialized] Dictionary<string, bool> bools;
         [NonSerialized] Dictionary<string, int> triggers;
 
-        public void SetBool(string name, bool value) { (bools ??= new Dictionary<string, bool>())[name] = value; }
-        public bool GetBool(string name) { bool b = false; bools?.TryGetValue(name, out b); return b; }
+        public void SetBool(string name, bool value) { }
         public void SetTrigger(string name) { (triggers ??= new Dictionary<string, int>())[name] = TriggerCount(name) + 1; }
 
         // Stand-in only: triggers are consumed by the state machine in Unity, so the calls are counted.
         public int TriggerCount(string name) { int n = 0; triggers?.TryGetValue(name, out n); return n; }
-        public bool WasTriggered(string name) { return TriggerCount(name) > 0; }
     }
 
     public static class GUI

@@ -7,7 +7,6 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-        public float progress { get { return isDone ? 1f : 0f; } }
     }
 }
 
@@ -19,8 +18,6 @@ namespace UnityEngine.SceneManagement
     {
         internal int m_BuildIndex;
         public int buildIndex { get { return m_BuildIndex; } }
-        public string name { get { return m_BuildIndex < 0 ? "" : "Scene" + m_BuildIndex; } }
-        public bool IsValid() { return m_BuildIndex >= 0; }
     }
 
     public static class SceneManager

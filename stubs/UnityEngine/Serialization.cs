@@ -128,7 +128,7 @@ namespace UnityEngine
         }
 
         /// <summary>Object.Instantiate: clones the whole GameObject hierarchy (or a plain Object) and returns the counterpart.</summary>
-        internal static Object Instantiate(Object original, Transform parent, bool worldPositionStays, Vector3? position, Quaternion? rotation)
+        internal static Object Instantiate(Object original, Transform parent, Vector3? position, Quaternion? rotation)
         {
             if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject srcGo = original as GameObject ?? (original as Component)?.m_GameObject;
@@ -159,12 +159,11 @@ namespace UnityEngine
                 rt.position = position.Value;
                 rt.rotation = rotation.Value;
             }
-            else if (parent != null && !worldPositionStays) Attach(rt, parent);
+            else if (parent != null) Attach(rt, parent);
             else
             {
                 rt.m_LocalPosition = st.position;
                 rt.m_LocalRotation = st.rotation;
-                if (parent != null) rt.SetParent(parent, true);
             }
             if (root.IsLiveActive && !Loop.Deferring) Lifecycle.ActivateTree(root);
             return original is GameObject ? root : map[original];

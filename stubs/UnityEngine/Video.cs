@@ -13,7 +13,6 @@ namespace UnityEngine.Video
         public VideoClip clip;
         public string url = "";
         public bool playOnAwake = true;
-        public bool isLooping;
         public VideoRenderMode renderMode;
         public Camera targetCamera;
         [System.NonSerialized] bool playing;
@@ -29,9 +28,6 @@ namespace UnityEngine.Video
             if (!isActiveAndEnabled) { Debug.LogWarning("Cannot Play a disabled VideoPlayer"); return; }
             playing = HasContent;
         }
-
-        public void Pause() { playing = false; }
-        public void Stop() { playing = false; }
 
         void IPlaysOnEnable.EnabledChanged(bool on) { playing = on && playOnAwake && HasContent; }
     }
