@@ -75,7 +75,6 @@ public static class Scenes
             go.AddComponent<P2PManager>();
             go.AddComponent<ChallengeManager>();
             go.AddComponent<AchievementManager>();
-            go.AddComponent<voiceChat>();
             return go;
         });
         Loop.RegisterScene(Lobby, BuildLobby);
@@ -85,6 +84,7 @@ public static class Scenes
     static void BuildLobby()
     {
         new GameObject("NetManagerCreator").AddComponent<netManagerCreator>().netManagerPrefab = NetworkManagerPrefab;
+        new GameObject("VoiceChat").AddComponent<voiceChat>();   // each scene registers the voice slot
 
         // The language manager keeps itself and its buttons across scenes (DontDestroyOnLoad), so
         // like the network manager it is made on the first load only.
@@ -125,6 +125,7 @@ public static class Scenes
     static void BuildRoom()
     {
         Ground();
+        new GameObject("VoiceChat").AddComponent<voiceChat>();
         Solid(Obj("Table", null, 0, 0.4f, 2.5f), 2, 0.8f, 0.6f);
 
         GameObject manager = new GameObject("GameManager");
@@ -209,6 +210,7 @@ public static class Scenes
         Solid(spawner, 0.3f, 0.3f, 0.3f);
         Spawner = spawner.AddComponent<ItemSpawner>();
         Spawner.item = SpawnItemPrefab;
+        Spawner.isUsable = true;   // ItemSpawner.Reset (editor only) would set it
         spawner.GetComponent<NetworkSpawner>().netID = 19;
 
         GameObject resetSpace = Obj("ResetSpace", null, 0, -3, 0);

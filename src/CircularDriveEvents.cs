@@ -36,6 +36,7 @@ public class CircularDriveEvents : MonoBehaviour
     /// </summary>
     private float angleChangeRate;
     private bool driven;
+    private bool drivenNoVR;
     private Vector3 lastHandDirection;
     private NetworkCircularDrive networkScript;
 
@@ -78,19 +79,34 @@ public class CircularDriveEvents : MonoBehaviour
         // As in LinearDriveEvents: unlocked once every lock is done, and never locked again.
         if (isLocked)
         {
-            isLocked = myLocks.Exists(l => !l.done());
+            bool gameLocked = false;
+            foreach (IUnlockable il in myLocks)
+            {
+                if (!il.done())
+                {
+                    gameLocked = true;
+                    break;
+                }
+            }
+
+            isLocked = gameLocked;
         }
     }
 
     /// <summary>
     /// The desktop path: InteractableCircularDrive turns the drive by delta degrees every frame it
-    /// is used.
+    /// is used. The drive is sent as busy from the first such frame to the first frame without.
     /// </summary>
     public void NoVRUse(float delta)
     {
         checkUnlocked();
         if (!networkScript.networkBusy && !isLocked)
         {
+            if (!drivenNoVR)
+            {
+                drivenNoVR = true;
+                networkScript.sendBusy(true);
+            }
             Drive(delta);
         }
     }
@@ -185,6 +201,11 @@ public class CircularDriveEvents : MonoBehaviour
     {
         // Momentum runs from the first frame nobody drives the drive; another client taking over
         // cancels it.
+        if (!driven && drivenNoVR)
+        {
+            drivenNoVR = false;
+            networkScript.sendBusy(false);
+        }
         if (!driven && maintainMomemntum && angleChangeRate != 0.0f)
         {
             if (networkScript.networkBusy)

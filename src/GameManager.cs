@@ -164,8 +164,7 @@ public class GameManager : Singleton<GameManager>
 		WaitForSeconds wfs = new WaitForSeconds(1f);
 		while(possible)
         {
-            // Stops one short of the last lock, so the final lock is never counted.
-            while (lastsolvedlock < myLocksHint.Length - 1  && myLocksHint[lastsolvedlock].done())
+            while (lastsolvedlock < myLocksHint.Length  && myLocksHint[lastsolvedlock].done())
 			{
 				solvesinarow++;
 				lastsolvedlock++;

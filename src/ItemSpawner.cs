@@ -12,10 +12,14 @@ public class ItemSpawner : InteractableGeneric
 
     private NetworkSpawner networkScript;
 
-    protected override void Awake()
+    public override void Reset()
     {
         isUsable = true;
         isGrabbable = false;
+    }
+
+    protected override void Awake()
+    {
         networkScript = GetComponent<NetworkSpawner>();
     }
 

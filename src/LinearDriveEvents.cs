@@ -305,7 +305,7 @@ public class LinearDriveEvents : MonoBehaviour
         }
 
         // Momentum decays by momemtumDampenRate each second and is cancelled when another client
-        // takes over. The drift sends updates but never fires the threshold events.
+        // takes over. The drift sends updates and applies its value as a received one is applied.
         if(maintainMomemntum && mappingChangeRate != 0.0f)
         {
             if (networkScript.networkBusy)
@@ -324,10 +324,7 @@ public class LinearDriveEvents : MonoBehaviour
                     prevSyncedMapping = linearMapping.value;
                 }
 
-                if (repositionGameObject)
-                {
-                    transform.position = Vector3.Lerp(startPosition.position, endPosition.position, linearMapping.value);
-                }
+                RefreshLinearMapping();
             }
         }
     }

@@ -467,10 +467,7 @@ public class NetworkManager : Singleton<NetworkManager>
             }
         }
 
-        // voiceChat lives on this kept object and registers its slot once, so the slot is kept.
-        NetworkObject voice = connectedObjects[voiceHeader];
         connectedObjects = new NetworkObject[maxConnectedObjects];
-        connectedObjects[voiceHeader] = voice;
 
         loading = true;
         P2PManager.instance.StopSendingData();

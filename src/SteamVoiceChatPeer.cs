@@ -1,8 +1,10 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
 /// Plays a remote member's voice on its avatar: packets arrive in order of PacketId, older ones
-/// are dropped, silence is skipped, and each other packet is played as 11025 Hz mono samples.
+/// are dropped, silence is skipped, and the others are queued and played one after another as
+/// 11025 Hz mono samples.
 /// </summary>
 public class SteamVoiceChatPeer : MonoBehaviour
 {
@@ -11,6 +13,7 @@ public class SteamVoiceChatPeer : MonoBehaviour
     private AudioSource source;
     private bool gotPacket;
     private ulong lastPacketId;
+    private Queue<VoiceChatPacket> queue = new Queue<VoiceChatPacket>();
 
     public void OnNewSample(VoiceChatPacket packet)
     {
@@ -26,6 +29,12 @@ public class SteamVoiceChatPeer : MonoBehaviour
         }
 
         packet.Decode();
+        queue.Enqueue(packet);
+        Update();
+    }
+
+    void Update()
+    {
         if (source == null)
         {
             source = GetComponent<AudioSource>();
@@ -34,8 +43,13 @@ public class SteamVoiceChatPeer : MonoBehaviour
                 source = gameObject.AddComponent<AudioSource>();
             }
         }
-        AudioClip clip = AudioClip.Create("voice" + packet.PacketId, packet.DecodedData.Length, 1, sampleRate, false);
-        clip.SetData(packet.DecodedData, 0);
+        if (queue.Count == 0 || source.isPlaying)
+        {
+            return;
+        }
+        VoiceChatPacket next = queue.Dequeue();
+        AudioClip clip = AudioClip.Create("voice" + next.PacketId, next.DecodedData.Length, 1, sampleRate, false);
+        clip.SetData(next.DecodedData, 0);
         source.clip = clip;
         source.Play();
     }

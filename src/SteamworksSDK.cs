@@ -322,9 +322,11 @@ public class SteamworksSDK : MonoBehaviour, INetworkSDK {
             bool started = SteamMatchmaking.GetLobbyData(currentLobby, "gameStarted").CompareTo("t") == 0;
 
             // The game may have started between the check in JoinLobby and entering. This leaves
-            // again, but LobbyJoinSuccess is still raised below.
+            // again and reports the join as failed.
             if (started) { //We tried to join a started game
                 LeaveLobby();
+                NetworkManager.instance.LobbyJoinFailure();
+                return;
             } else { //We can join
                 int numMembers = SteamMatchmaking.GetNumLobbyMembers(currentLobby);
                 for (int i = 0; i < numMembers; i++) {

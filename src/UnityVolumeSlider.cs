@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Audio;
 /// <summary>
-/// Volume step from 0 to 10 for one AudioMixer parameter. The parameter's level at Start counts as
+/// Volume step from 0 to 10 for one AudioMixer parameter. The parameter's initial level counts as
 /// full volume.
 /// </summary>
 public class UnityVolumeSlider : MonoBehaviour {
@@ -15,6 +15,7 @@ public class UnityVolumeSlider : MonoBehaviour {
 	// Use this for initialization
 	void Start ()
 	{
+		myMixer.ClearFloat(floatName);
 		myMixer.GetFloat(floatName, out defaultValue);
 		
 		int read = PlayerPrefs.GetInt(floatName, -1);

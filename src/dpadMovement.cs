@@ -104,12 +104,12 @@ public class dpadMovement : MonoBehaviour
             Vector3 targetPos = transform.position + newPos * Time.deltaTime * speed;
             Vector3 targetPosFar = transform.position + newPos * Time.deltaTime * speed * 5;
             // The probes start at the head, which can stand apart from the rig origin, and are set
-            // to rig height.
+            // to rig height less the height adjustment, where the mesh is.
             Vector3 moveAtempt = head.transform.position + newPos * Time.deltaTime * speed;
             Vector3 moveAtemptFar = head.transform.position + newPos * Time.deltaTime * speed * 5;
 
-            moveAtemptFar.y = transform.position.y;
-            moveAtempt.y = transform.position.y;
+            moveAtemptFar.y = transform.position.y - Singleton<NetworkManager>.instance.heightAdjust;
+            moveAtempt.y = transform.position.y - Singleton<NetworkManager>.instance.heightAdjust;
 
 
             NavMeshHit hit;

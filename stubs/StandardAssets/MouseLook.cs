@@ -22,7 +22,8 @@ public class MouseLook
         pitch = 0f;
     }
 
-    // Pitch is measured from the camera's rotation at Init.
+    // Pitch is measured from the camera's rotation at Init; while lockCursor is set the cursor stays
+    // locked and hidden.
     public void LookRotation(Transform character, Transform camera)
     {
         characterRot *= Quaternion.Euler(0f, Input.GetAxis("Mouse X") * XSensitivity, 0f);
@@ -31,6 +32,11 @@ public class MouseLook
             pitch = Mathf.Clamp(pitch, MinimumX, MaximumX);
         character.localRotation = characterRot;
         camera.localRotation = cameraRot * Quaternion.Euler(pitch, 0f, 0f);
+        if (lockCursor)
+        {
+            Cursor.lockState = CursorLockMode.Locked;
+            Cursor.visible = false;
+        }
     }
 
     public void SetCursorLock(bool value)

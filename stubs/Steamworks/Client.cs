@@ -107,9 +107,10 @@ namespace Steamworks
             return true;
         }
 
+        /// <summary>Only packets from users whose session was accepted are available.</summary>
         public static bool IsP2PPacketAvailable(out uint pcubMsgSize, int nChannel = 0)
         {
-            int i = SteamStandIn.Incoming.FindIndex(p => p.channel == nChannel);
+            int i = SteamStandIn.Readable(nChannel);
             pcubMsgSize = i < 0 ? 0 : (uint)SteamStandIn.Incoming[i].data.Length;
             return i >= 0;
         }
@@ -117,7 +118,7 @@ namespace Steamworks
         /// <summary>Takes the next packet on the channel; one that does not fit is dropped (false).</summary>
         public static bool ReadP2PPacket(byte[] pubDest, uint cubDest, out uint pcubMsgSize, out CSteamID psteamIDRemote, int nChannel = 0)
         {
-            int i = SteamStandIn.Incoming.FindIndex(p => p.channel == nChannel);
+            int i = SteamStandIn.Readable(nChannel);
             pcubMsgSize = 0;
             psteamIDRemote = CSteamID.Nil;
             if (i < 0) return false;
@@ -140,6 +141,7 @@ namespace Steamworks
         {
             SteamStandIn.Accepted.Remove(steamIDRemote.m_SteamID);
             SteamStandIn.Requested.Remove(steamIDRemote.m_SteamID);
+            SteamStandIn.Incoming.RemoveAll(p => p.from == steamIDRemote.m_SteamID);
             return true;
         }
     }

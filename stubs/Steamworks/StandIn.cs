@@ -125,6 +125,11 @@ namespace Steamworks
             return true;
         }
 
+        internal static int Readable(int channel)
+        {
+            return Incoming.FindIndex(p => p.channel == channel && Accepted.Contains(p.from));
+        }
+
         internal static void Deliver(ulong from, byte[] data, int channel)
         {
             Incoming.Add((from, (byte[])data.Clone(), channel));

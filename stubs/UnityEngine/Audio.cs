@@ -106,10 +106,20 @@ namespace UnityEngine.Audio
 {
     public class AudioMixer : Object
     {
-        // Exposed parameters by name (a stand-in mixer asset exposes what is set on it).
+        // Exposed parameters by name (a stand-in mixer asset exposes what is set on it; the first
+        // value set on a parameter counts as the asset's own, which ClearFloat goes back to).
         Dictionary<string, float> parameters = new Dictionary<string, float>();
+        Dictionary<string, float> initial = new Dictionary<string, float>();
 
-        public bool SetFloat(string name, float value) { parameters[name] = value; return true; }
+        public bool SetFloat(string name, float value) { initial.TryAdd(name, value); parameters[name] = value; return true; }
         public bool GetFloat(string name, out float value) { return parameters.TryGetValue(name, out value); }
+
+        public bool ClearFloat(string name)
+        {
+            float value;
+            if (!initial.TryGetValue(name, out value)) return false;
+            parameters[name] = value;
+            return true;
+        }
     }
 }
