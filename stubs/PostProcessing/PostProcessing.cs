@@ -11,7 +11,7 @@ namespace UnityEngine.Rendering.PostProcessing
 
     public class PostProcessProfile : ScriptableObject
     {
-        public List<PostProcessEffectSettings> settings = new List<PostProcessEffectSettings>();
+        internal List<PostProcessEffectSettings> settings = new List<PostProcessEffectSettings>();
 
         public bool TryGetSettings<T>(out T outSetting) where T : PostProcessEffectSettings
         {

@@ -5,22 +5,13 @@ namespace Valve.VR
 {
     public enum EVRButtonId
     {
-        k_EButton_System = 0,
         k_EButton_ApplicationMenu = 1,
         k_EButton_Grip = 2,
-        k_EButton_DPad_Left = 3,
-        k_EButton_DPad_Up = 4,
-        k_EButton_DPad_Right = 5,
-        k_EButton_DPad_Down = 6,
         k_EButton_A = 7,
         k_EButton_Axis0 = 32,
         k_EButton_Axis1 = 33,
-        k_EButton_Axis2 = 34,
-        k_EButton_Axis3 = 35,
-        k_EButton_Axis4 = 36,
         k_EButton_SteamVR_Touchpad = k_EButton_Axis0,
-        k_EButton_SteamVR_Trigger = k_EButton_Axis1,
-        k_EButton_Max = 64
+        k_EButton_SteamVR_Trigger = k_EButton_Axis1
     }
 
     // Only named as field types in openvr_api.cs; no values or fields are read.

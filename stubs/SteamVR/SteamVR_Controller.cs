@@ -41,7 +41,7 @@ public class SteamVR_Controller
 
         static ulong Mask(EVRButtonId id) { return 1ul << (int)id; }
 
-        public bool GetPress(EVRButtonId id) { return (press & Mask(id)) != 0; }
+        internal bool GetPress(EVRButtonId id) { return (press & Mask(id)) != 0; }
         public bool GetPressDown(EVRButtonId id) { return (pressDown & Mask(id)) != 0; }
         public bool GetPressUp(EVRButtonId id) { return (pressUp & Mask(id)) != 0; }
         public bool GetTouchDown(EVRButtonId id) { return (touchDown & Mask(id)) != 0; }

@@ -82,8 +82,9 @@ namespace Steamworks
             return SteamStandIn.Names.TryGetValue(steamIDFriend.m_SteamID, out name) ? name : "[unknown]";
         }
 
-        public static void ActivateGameOverlayInviteDialog(CSteamID steamIDLobby) { SteamStandIn.Overlays.Add("InviteDialog " + steamIDLobby); }
-        public static void ActivateGameOverlayToStore(AppId_t nAppID, EOverlayToStoreFlag eFlag) { SteamStandIn.Overlays.Add("Store " + nAppID + " " + eFlag); }
+        // The overlay is Steam's own UI: nothing to show here.
+        public static void ActivateGameOverlayInviteDialog(CSteamID steamIDLobby) { }
+        public static void ActivateGameOverlayToStore(AppId_t nAppID, EOverlayToStoreFlag eFlag) { }
     }
 
     public static class SteamApps
@@ -146,7 +147,6 @@ namespace Steamworks
 
     public static class SteamMatchmaking
     {
-        private static ulong nextCall = 1;
         private static ulong Local { get { return SteamStandIn.LocalUserId; } }
 
         public static SteamAPICall_t CreateLobby(ELobbyType eLobbyType, int cMaxMembers)
@@ -154,14 +154,14 @@ namespace Steamworks
             LobbyRecord l = SteamStandIn.Create(Local, cMaxMembers);
             SteamStandIn.Post(new LobbyCreated_t { m_eResult = EResult.k_EResultOK, m_ulSteamIDLobby = l.Id });
             SteamStandIn.Post(new LobbyEnter_t { m_ulSteamIDLobby = l.Id, m_EChatRoomEnterResponse = (uint)EChatRoomEnterResponse.k_EChatRoomEnterResponseSuccess });
-            return new SteamAPICall_t(nextCall++);
+            return new SteamAPICall_t();
         }
 
         public static SteamAPICall_t JoinLobby(CSteamID steamIDLobby)
         {
             EChatRoomEnterResponse r = SteamStandIn.Join(SteamStandIn.Find(steamIDLobby), Local);
             SteamStandIn.Post(new LobbyEnter_t { m_ulSteamIDLobby = steamIDLobby.m_SteamID, m_EChatRoomEnterResponse = (uint)r });
-            return new SteamAPICall_t(nextCall++);
+            return new SteamAPICall_t();
         }
 
         public static void LeaveLobby(CSteamID steamIDLobby) { SteamStandIn.Leave(SteamStandIn.Find(steamIDLobby), Local); }
@@ -214,7 +214,7 @@ namespace Steamworks
         {
             SteamStandIn.ListResult = SteamStandIn.Lobbies.ConvertAll(l => l.Id);
             SteamStandIn.Post(new LobbyMatchList_t { m_nLobbiesMatching = (uint)SteamStandIn.ListResult.Count });
-            return new SteamAPICall_t(nextCall++);
+            return new SteamAPICall_t();
         }
 
         public static CSteamID GetLobbyByIndex(int iLobby)

@@ -1,5 +1,5 @@
 // Stand-in for the Steam client and its servers: the in-process state (local user, lobby server,
-// callback queue, P2P queues, voice, overlays, DLC and achievements) and its stand-in-only readers.
+// callback queue, P2P queues, voice, DLC and achievements) and its stand-in-only readers.
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
@@ -21,8 +21,6 @@ namespace Steamworks
     {
         public const ulong LocalUserId = 76561190000000001UL;
         public static readonly List<(CSteamID to, byte[] data)> SentPackets = new List<(CSteamID to, byte[] data)>();
-        /// <summary>Overlay requests: "InviteDialog &lt;lobby&gt;", "Store &lt;appId&gt; &lt;flag&gt;".</summary>
-        public static readonly List<string> Overlays = new List<string>();
         public static readonly HashSet<string> SetAchievements = new HashSet<string>();
         public static readonly HashSet<string> StoredAchievements = new HashSet<string>();
 
@@ -43,9 +41,9 @@ namespace Steamworks
         public static bool VoiceRecording { get { return recording; } }
         public static void FeedMicrophone(byte[] pcm) { Microphone.AddRange(pcm); }
 
-        public static void Reset()
+        internal static void Reset()
         {
-            SentPackets.Clear(); Overlays.Clear(); SetAchievements.Clear(); StoredAchievements.Clear();
+            SentPackets.Clear(); SetAchievements.Clear(); StoredAchievements.Clear();
             Lobbies.Clear(); Names.Clear(); Pending.Clear(); Callbacks.Clear(); Incoming.Clear();
             Accepted.Clear(); Requested.Clear(); Dlc.Clear(); Microphone.Clear(); ListResult.Clear();
             recording = false;

@@ -21,15 +21,12 @@ namespace Steamworks
 
     public struct AppId_t
     {
-        public uint m_AppId;
+        internal uint m_AppId;
         public AppId_t(uint value) { m_AppId = value; }
-        public override string ToString() { return m_AppId.ToString(); }
     }
 
     public struct SteamAPICall_t
     {
-        public ulong m_SteamAPICall;
-        public SteamAPICall_t(ulong value) { m_SteamAPICall = value; }
     }
 
     public enum EResult { k_EResultOK = 1 }
@@ -46,9 +43,6 @@ namespace Steamworks
     {
         k_EChatMemberStateChangeEntered = 1,
         k_EChatMemberStateChangeLeft = 2,
-        k_EChatMemberStateChangeDisconnected = 4,
-        k_EChatMemberStateChangeKicked = 8,
-        k_EChatMemberStateChangeBanned = 16,
     }
 
     public enum EP2PSend { k_EP2PSendUnreliable = 0, k_EP2PSendReliable = 2 }

@@ -9,8 +9,8 @@ namespace UnityEngine
     {
         float[] data;
         public int samples { get; private set; }
-        public int channels { get; private set; }
-        public int frequency { get; private set; }
+        internal int channels { get; private set; }
+        internal int frequency { get; private set; }
         public float length { get { return (float)samples / frequency; } }
 
         AudioClip() { }
@@ -58,8 +58,7 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public float volume = 1f;
-        public float pitch = 1f;
-        public bool playOnAwake = true;
+        internal bool playOnAwake = true;
         bool m_Loop;
         [NonSerialized] bool playing;
         [NonSerialized] float startTime;
@@ -70,12 +69,12 @@ namespace UnityEngine
             set
             {
                 // Turning looping off lets the current pass finish.
-                if (m_Loop && !value && playing && clip != null) startTime = Time.time - Elapsed % clip.length / Math.Abs(pitch);
+                if (m_Loop && !value && playing && clip != null) startTime = Time.time - Elapsed % clip.length;
                 m_Loop = value;
             }
         }
 
-        float Elapsed { get { return (Time.time - startTime) * Math.Abs(pitch); } }
+        float Elapsed { get { return Time.time - startTime; } }
 
         public bool isPlaying
         {

@@ -23,17 +23,17 @@ namespace UnityEngine
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static int frameCount { get; internal set; }
+        internal static int frameCount { get; set; }
     }
 
-    public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
+    internal enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
 
     public static class Debug
     {
         public static void Log(object message) { Write("Log", message); }
         public static void LogWarning(object message) { Write("Warning", message); }
         public static void LogError(object message) { Write("Error", message); }
-        public static void LogException(Exception exception) { Write("Error", exception); }
+        internal static void LogException(Exception exception) { Write("Error", exception); }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f) { }
 
         static void Write(string level, object message)

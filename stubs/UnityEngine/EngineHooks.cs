@@ -7,14 +7,14 @@ namespace UnityEngine
     public static class EngineHooks
     {
         /// <summary>After each fixed step's FixedUpdate calls: trigger and collision messages.</summary>
-        public static Action AfterFixedUpdate;
+        internal static Action AfterFixedUpdate;
         /// <summary>Before the frame's OnGUI calls: clears the frame's GUI draws.</summary>
-        public static Action BeforeOnGUI;
+        internal static Action BeforeOnGUI;
         /// <summary>Last in the frame, after the destroys: ends input edges (Down/Up last one frame).</summary>
-        public static Action EndFrame;
+        internal static Action EndFrame;
         /// <summary>The world is reset for a test: every stand-in clears its state.</summary>
         public static Action Reset;
         /// <summary>Application.Quit, after OnApplicationQuit went to all objects (PlayerPrefs saves).</summary>
-        public static Action Quit;
+        internal static Action Quit;
     }
 }

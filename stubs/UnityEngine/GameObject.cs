@@ -26,12 +26,12 @@ namespace UnityEngine
         }
 
         public Transform transform { get { return m_Transform; } }
-        public int layer { get { return m_Layer; } set { m_Layer = value; } }
+        internal int layer { get { return m_Layer; } set { m_Layer = value; } }
         public string tag { get { return m_Tag; } set { m_Tag = value; } }
-        public bool CompareTag(string tag) { return m_Tag == tag; }
+        internal bool CompareTag(string tag) { return m_Tag == tag; }
         public bool activeSelf { get { return m_ActiveSelf; } }
 
-        public bool activeInHierarchy
+        internal bool activeInHierarchy
         {
             get
             {
@@ -128,7 +128,7 @@ namespace UnityEngine
             return default(T);
         }
 
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
+        internal T[] GetComponentsInParent<T>(bool includeInactive = false)
         {
             List<T> list = new List<T>();
             for (Transform t = m_Transform; t != null; t = t.m_Parent)
@@ -147,7 +147,7 @@ namespace UnityEngine
         }
 
         /// <summary>Calls the named method on every script of this object (disabled ones too); none on an inactive object.</summary>
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        internal void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
             bool received = false;
             if (IsLiveActive)

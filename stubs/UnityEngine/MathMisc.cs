@@ -6,10 +6,10 @@ namespace UnityEngine
 {
     public static class Mathf
     {
-        public const float PI = (float)Math.PI;
-        public const float Deg2Rad = PI / 180f;
+        internal const float PI = (float)Math.PI;
+        internal const float Deg2Rad = PI / 180f;
         public const float Rad2Deg = 180f / PI;
-        public static readonly float Epsilon = float.Epsilon;
+        internal static readonly float Epsilon = float.Epsilon;
 
         public static float Abs(float f) { return Math.Abs(f); }
         public static int Min(int a, int b) { return a < b ? a : b; }
@@ -29,7 +29,7 @@ namespace UnityEngine
         public static void InitState(int seed) { rng = new System.Random(seed); }
 
         /// <summary>0..1, both ends included.</summary>
-        public static float value { get { return rng.Next(0x1000001) / (float)0x1000000; } }
+        internal static float value { get { return rng.Next(0x1000001) / (float)0x1000000; } }
 
         public static float Range(float minInclusive, float maxInclusive) { return minInclusive + (maxInclusive - minInclusive) * value; }
         public static int Range(int minInclusive, int maxExclusive) { return minInclusive < maxExclusive ? rng.Next(minInclusive, maxExclusive) : minInclusive; }
@@ -41,7 +41,8 @@ namespace UnityEngine
     [Serializable]
     public struct Color : IEquatable<Color>
     {
-        public float r, g, b, a;
+        internal float r, g, b;
+        public float a;
 
         public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
         public Color(float r, float g, float b) : this(r, g, b, 1) { }
@@ -64,7 +65,7 @@ namespace UnityEngine
     [Serializable]
     public struct Rect
     {
-        public float x, y, width, height;
+        internal float x, y, width, height;
 
         public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
 
@@ -72,7 +73,7 @@ namespace UnityEngine
     }
 
     [Serializable]
-    public struct Bounds
+    internal struct Bounds
     {
         public Vector3 center;
         public Vector3 extents;
@@ -106,10 +107,10 @@ namespace UnityEngine
             this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent;
         }
 
-        public float time { get; set; }
-        public float value { get; set; }
-        public float inTangent { get; set; }
-        public float outTangent { get; set; }
+        internal float time { get; set; }
+        internal float value { get; set; }
+        internal float inTangent { get; set; }
+        internal float outTangent { get; set; }
     }
 
     [Serializable]
@@ -120,7 +121,7 @@ namespace UnityEngine
         public AnimationCurve() { }
         public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
 
-        public Keyframe[] keys
+        internal Keyframe[] keys
         {
             get { return (Keyframe[])m_Keys.Clone(); }
             set

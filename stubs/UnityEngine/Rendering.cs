@@ -23,7 +23,7 @@ namespace UnityEngine
         }
 
         public int pixelWidth { get { return Screen.width; } }
-        public int pixelHeight { get { return Screen.height; } }
+        internal int pixelHeight { get { return Screen.height; } }
 
         // Perspective: x, y in pixels from the bottom left, z = distance in front of the camera.
         public Vector3 ScreenToWorldPoint(Vector3 p)
@@ -42,29 +42,26 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        public Shader shader;
         Dictionary<string, Color> colors = new Dictionary<string, Color>();
         Dictionary<string, Vector4> vectors = new Dictionary<string, Vector4>();
         Dictionary<string, float> floats = new Dictionary<string, float>();
 
         public Material(Shader shader)
         {
-            this.shader = shader;
             colors["_Color"] = Color.white;
         }
 
         public Material(Material source)
         {
             name = source.name;
-            shader = source.shader;
             colors = new Dictionary<string, Color>(source.colors);
             vectors = new Dictionary<string, Vector4>(source.vectors);
             floats = new Dictionary<string, float>(source.floats);
         }
 
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-        public void SetColor(string name, Color value) { colors[name] = value; }
-        public Color GetColor(string name) { Color c; colors.TryGetValue(name, out c); return c; }
+        internal void SetColor(string name, Color value) { colors[name] = value; }
+        internal Color GetColor(string name) { Color c; colors.TryGetValue(name, out c); return c; }
         public void SetVector(string name, Vector4 value) { vectors[name] = value; }
         public Vector4 GetVector(string name) { Vector4 v; vectors.TryGetValue(name, out v); return v; }
         public void SetFloat(string name, float value) { floats[name] = value; }

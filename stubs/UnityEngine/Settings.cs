@@ -113,7 +113,7 @@ namespace UnityEngine
         public static void SetInt(string key, int value) { Data.floats.Remove(key); Data.ints[key] = value; }
         public static void SetFloat(string key, float value) { Data.ints.Remove(key); Data.floats[key] = value; }
 
-        public static void Save()
+        internal static void Save()
         {
             if (store == null) return;
             Directory.CreateDirectory(Path.GetDirectoryName(FilePath));

@@ -1,9 +1,9 @@
 // Stand-in for the Unity engine: video playback (UnityEngine.Video); playing is only a state, nothing is decoded.
 namespace UnityEngine.Video
 {
-    public enum VideoSource { VideoClip = 0, Url = 1 }
+    public enum VideoSource { VideoClip = 0 }
 
-    public enum VideoRenderMode { CameraFarPlane = 0, CameraNearPlane = 1 }
+    public enum VideoRenderMode { CameraNearPlane = 1 }
 
     public class VideoClip : Object { }
 
@@ -11,7 +11,6 @@ namespace UnityEngine.Video
     {
         public VideoSource source;
         public VideoClip clip;
-        public string url = "";
         public bool playOnAwake = true;
         public VideoRenderMode renderMode;
         public Camera targetCamera;
@@ -19,16 +18,14 @@ namespace UnityEngine.Video
 
         public bool isPlaying { get { PlayOnEnable.Check(this); return playing; } }
 
-        bool HasContent { get { return source == VideoSource.VideoClip ? clip != null : !string.IsNullOrEmpty(url); } }
-
-        // Plays when enabled and there is content for the chosen source.
+        // Plays when enabled and there is a clip.
         public void Play()
         {
             PlayOnEnable.Check(this);
             if (!isActiveAndEnabled) { Debug.LogWarning("Cannot Play a disabled VideoPlayer"); return; }
-            playing = HasContent;
+            playing = clip != null;
         }
 
-        void IPlaysOnEnable.EnabledChanged(bool on) { playing = on && playOnAwake && HasContent; }
+        void IPlaysOnEnable.EnabledChanged(bool on) { playing = on && playOnAwake && clip != null; }
     }
 }
