@@ -120,9 +120,13 @@ public static class Scenes
         LobbyUI.OnLeaveLobby.AddPersistentListener<bool>(LobbyUI.lobbyPanel.SetActive, false);
 
         Ground();
+        // Players start away from the origin, where the network manager stands, and turned.
+        Transform spawn = GameObject.FindGameObjectWithTag("SpawnPoint").transform;
+        spawn.position = new Vector3(1, 0, -2);
+        spawn.rotation = Quaternion.Euler(0, 30, 0);
     }
 
-    static void BuildRoom()
+    public static void BuildRoom()
     {
         Ground();
         Solid(Obj("Table", null, 0, 0.4f, 2.5f), 2, 0.8f, 0.6f);

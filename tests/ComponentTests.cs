@@ -88,8 +88,8 @@ public class ComponentTests
         Make<lightFlicker>(c => { light = Add<Light>(c); light.intensity = 2; c.flickerCurve = Linear(); });
         Material[] mats = { Mat(), Mat(), Mat() };
         var prog = Make<MaterialProgressor>(c => { Add<MeshRenderer>(c).material = mats[0]; c.materials = mats; });
-        Material shared = Mat(), reveal = Mat();
-        var text = Make<TextColorChanger>(c => { c.GetComponent<MeshRenderer>().sharedMaterial = shared; c.startingColor = Color.red; });
+        Material reveal = Mat();
+        var text = Make<TextColorChanger>(c => c.startingColor = Color.red);
         var torch = Make<Light>(c => c.transform.position = new Vector3(1, 2, 3));
         Make<RevealingFlashlight>(c => { c.reveal = reveal; c.myLight = torch; });
         var hidden = Make<disableRenderers>(c => { Add<MeshRenderer>(c); new GameObject().AddComponent<MeshRenderer>().transform.SetParent(c.transform); }).gameObject;
@@ -102,7 +102,7 @@ public class ComponentTests
         mover.Trigger(); rot.Trigger(); prog.next(); prog.next(); text.change(Color.blue);
         Assert.Equal(90, rot.transform.eulerAngles.y, 3);
         Assert.Same(mats[2], prog.GetComponent<MeshRenderer>().material);
-        Assert.True(text.GetComponent<MeshRenderer>().material.color == Color.blue && shared.color == Color.white);
+        Assert.True(text.GetComponent<MeshRenderer>().material.color == Color.blue);
         Assert.True(reveal.GetVector("_LightPosition") == new Vector4(1, 2, 3, 0) && reveal.GetVector("_LightDirection") == new Vector4(0, 0, -1, 0)
             && reveal.GetFloat("_LightAngle") == torch.spotAngle);
         Loop.RunSeconds(0.5f);

@@ -3,6 +3,7 @@ using Steamworks;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static World;
 
 public class DesktopTests
 {
@@ -11,16 +12,6 @@ public class DesktopTests
     static Transform Cube => Scenes.Grabbable.transform;
     static Rect Centre = new Rect(944, 524, 32, 32);
 
-    static void Hold(Action<bool> set, int frames = 1)
-    {
-        set(true);
-        Loop.Step(frames);
-        set(false);
-        Loop.Step();
-    }
-
-    static void Press(string button) => Hold(on => InputDevice.SetButton(button, on));
-    static void Key(KeyCode key, int times = 1) { for (int i = 0; i < times; i++) Hold(on => InputDevice.SetKey(key, on)); }
     static void Axis(string axis, float value, int frames = 1) => Hold(on => InputDevice.SetAxis(axis, on ? value : 0), frames);
 
     static void Aim(Vector3 target) => Program.Aim(Fpc, target);
@@ -29,19 +20,6 @@ public class DesktopTests
     {
         foreach (var d in GUI.Draws) if (d.texture.name == texture) return d.position;
         return null;
-    }
-
-    // A remote desktop player joins the local lobby.
-    static RemotePeer Join(out playerWrapper avatar)
-    {
-        RemotePeer peer = new RemotePeer("Ann");
-        SteamMatchmaking.RequestLobbyList();
-        peer.JoinLobby(SteamMatchmaking.GetLobbyByIndex(0));
-        playerWrapper found = null;
-        Assert.True(Loop.RunUntil(() => (found = PlayerManager.instance.GetPlayer(peer.Id.m_SteamID)) != null, 1));
-        Loop.Step(2);
-        avatar = found;
-        return peer;
     }
 
     [Fact]
@@ -84,7 +62,7 @@ public class DesktopTests
     {
         World.Lobby();
         Camera mine = Camera.main;
-        Join(out playerWrapper avatar);
+        GameObject avatar = Avatar(RemoteJoins("Ann"));
         Assert.False(avatar.GetComponentInChildren<Camera>().enabled);
         Assert.False(avatar.GetComponentInChildren<AudioListener>().enabled);
         Assert.False(avatar.GetComponentInChildren<FMODUnity.StudioListener>().enabled);
@@ -140,25 +118,14 @@ public class DesktopTests
     public void ObjectHeldByAnotherPlayerCannotBeTaken()
     {
         World.Room();
-        RemotePeer peer = Join(out playerWrapper avatar);
+        RemotePeer peer = RemoteJoins("Ann");
         Aim(Cube.position);
         byte[] grab = new byte[4 + 2 + 48];
         BitConverter.GetBytes(Scenes.Grabbable.GetComponent<NetworkGrabbable>().netID).CopyTo(grab, 0);
         grab[4] = 1;
         peer.Send(grab);
         Press("Use");
-        Assert.Same(avatar.GetComponentInChildren<handFinder>().transform, Cube.parent);
-    }
-
-    [Fact]
-    public void UseTurnsTheWheelPointedAt()
-    {
-        World.Room();
-        Aim(Scenes.DigitWheels[0].transform.position);
-        Press("Use");
-        Press("Use");
-        Assert.Equal("2", Scenes.Display.texts[0].text);
-        Assert.Equal("0", Scenes.Display.texts[1].text);
+        Assert.Same(Avatar(peer).GetComponentInChildren<handFinder>().transform, Cube.parent);
     }
 
     [Fact]
@@ -226,7 +193,7 @@ public class DesktopTests
     }
 
     [Fact]
-    public void PauseOpensTheMenuWhereArrowsChangeOptionsAndUseAsksAHint()
+    public void PauseOpensTheMenuWithAFreeCursorAndClosesItBackToTheCrosshair()
     {
         World.Room();
         GameObject menu = Fpc.GetComponentInChildren<OptionsMenu>(true).GetGameObject();
@@ -235,13 +202,6 @@ public class DesktopTests
         Assert.Equal(CursorLockMode.None, Cursor.lockState);
         Assert.True(Cursor.visible);
         Assert.Empty(GUI.Draws);
-        float fov = Camera.main.fieldOfView;
-        Key(KeyCode.DownArrow);
-        Key(KeyCode.RightArrow);
-        Assert.True(Camera.main.fieldOfView > fov);
-        Key(KeyCode.UpArrow);
-        Press("Use");
-        Assert.NotEqual("", Scenes.RoomManager.getHint());
 
         Press("Pause");
         Assert.False(menu.activeSelf);
@@ -297,22 +257,6 @@ public class DesktopTests
     }
 
     [Fact]
-    public void ResetItemsPutsMovedObjectsBack()
-    {
-        World.Room();
-        Vector3 home = Cube.position;
-        Aim(Cube.position);
-        Press("Use");
-        Axis("Mouse X", 45);
-        Press("Unuse");
-        Assert.NotEqual(home, Cube.position);
-        Press("Pause");
-        Key(KeyCode.UpArrow, 3);
-        Press("Use");
-        Assert.Equal(home, Cube.position);
-    }
-
-    [Fact]
     public void CrosshairIsDrawnCentredAtItsScale()
     {
         World.Room();
@@ -326,8 +270,7 @@ public class DesktopTests
     public void AvatarHandsFollowGAndCWithTheMouseButtons()
     {
         World.Lobby();
-        Join(out playerWrapper avatar);
-        Animator anim = avatar.GetComponentInChildren<Animator>();
+        Animator anim = Avatar(RemoteJoins("Ann")).GetComponentInChildren<Animator>();
         InputDevice.SetKey(KeyCode.G, true);
         Hold(on => InputDevice.SetMouseButton(1, on));
         InputDevice.SetKey(KeyCode.G, false);

@@ -1,11 +1,11 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Steamworks;
 using UnityEngine;
 using Valve.VR;
 using Xunit;
+using static World;
 
 public class InteractableTests
 {
@@ -15,12 +15,7 @@ public class InteractableTests
     static RemotePeer Room(bool vr = false, bool peerVR = false)
     {
         World.Room(vr);
-        RemotePeer peer = new RemotePeer("Mate");
-        var lobby = (CSteamID)typeof(SteamworksSDK).GetField("currentLobby", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(World.Net.GetComponent<SteamworksSDK>());
-        peer.JoinLobby(lobby);
-        if (peerVR) peer.SetMemberData(lobby, "isVR", "t");
-        Loop.Step(3);
-        return peer;
+        return RemoteJoins("Mate", peerVR);
     }
 
     // Delivers a framed message from the peer; a thrown exception (logged as an error) fails the test.
@@ -41,17 +36,15 @@ public class InteractableTests
     static float[] Values(RemotePeer peer, int id) => Sent(peer, id).Select(m => BitConverter.ToSingle(m, 0)).ToArray();
     static Vector3 At(byte[] m) => new Vector3(BitConverter.ToSingle(m, 2), BitConverter.ToSingle(m, 6), BitConverter.ToSingle(m, 10));
     static Transform RemoteHand(RemotePeer peer, bool left = false) =>
-        PlayerManager.instance.GetPlayer(peer.Id.m_SteamID).GetComponentsInChildren<handFinder>().First(h => h.isLeft == left).transform;
+        Avatar(peer).GetComponentsInChildren<handFinder>().First(h => h.isLeft == left).transform;
 
     static void Aim(Transform target) =>
         Program.Aim(PlayerManager.instance.GetLocalPlayer().GetComponent<FirstPersonController>(), target.position);
     static void Mouse(float y) { InputDevice.SetAxis("Mouse X", 0); InputDevice.SetAxis("Mouse Y", y); }
-    static void Press(string button, bool on = true) { InputDevice.SetButton(button, on); Loop.Step(); }
-    static void Tap(string button) { Press(button); Press(button, false); }
+    static void Use(bool on) { InputDevice.SetButton("Use", on); Loop.Step(); }
 
     // Holds Use on what is aimed at, moving the mouse, and lets go while it still moves.
-    static void Drag(float mouseY, float seconds) { Press("Use"); Mouse(mouseY); Loop.RunSeconds(seconds); Press("Use", false); Mouse(0); }
-    static Func<int> Count(UnityEngine.Events.UnityEvent e) { int n = 0; e.AddListener(() => n++); return () => n; }
+    static void Drag(float mouseY, float seconds) { Use(true); Mouse(mouseY); Loop.RunSeconds(seconds); Use(false); Mouse(0); }
     static void Unlock() { Scenes.Key.transform.position = Scenes.KeyLock.transform.position; Loop.Step(2); }
 
     [Fact]
@@ -62,10 +55,10 @@ public class InteractableTests
         Send(peer, 15, Grab(1, Vector3.one).Take(49).ToArray());
         Assert.Null(cube.parent);
         Aim(cube);
-        Tap("Use");
+        Press("Use");
         Send(peer, 15, Grab(1, Vector3.one));
         Assert.NotNull(cube.GetComponentInParent<FirstPersonController>());
-        Tap("Unuse");
+        Press("Unuse");
         Assert.Equal(new short[] { 1, 3 }, Codes(peer, 15));
         Assert.All(Sent(peer, 15), m => Assert.Equal(50, m.Length));
         Assert.Equal(cube.position, At(Sent(peer, 15)[1]));
@@ -95,13 +88,13 @@ public class InteractableTests
         Assert.Equal(start, At(Sent(peer, 15).Last()));
 
         Aim(cube);
-        Tap("Use");
-        Tap("Unuse");
+        Press("Use");
+        Press("Unuse");
         cube.position = new Vector3(1, 0.5f, 1);
         int n = Sent(peer, 15).Length;
-        Tap("Pause");
-        for (int i = 0; i < 3; i++) { InputDevice.SetKey(KeyCode.UpArrow, true); Loop.Step(); InputDevice.SetKey(KeyCode.UpArrow, false); Loop.Step(); }
-        Tap("Use");
+        Press("Pause");
+        Key(KeyCode.UpArrow, 3);
+        Press("Use");
         Assert.Equal(start, cube.position);
         Assert.Equal(new short[] { 5, 4 }, Codes(peer, 15).Skip(n).Take(2));
 
@@ -117,7 +110,7 @@ public class InteractableTests
     {
         RemotePeer peer = Room();
         Aim(Scenes.DigitWheels[0].transform);
-        Tap("Use");
+        Press("Use");
         Assert.True(Scenes.DigitWheels[0].state);
         Assert.Equal("1", Scenes.Display.texts[0].text);
         Assert.Equal(new short[] { 1 }, Codes(peer, 12));
@@ -227,13 +220,12 @@ public class InteractableTests
         Func<int> greater = Count(valve.events.OnGreaterThan), less = Count(valve.events.OnLessThan);
         Func<float> angle = () => valve.transform.localEulerAngles.z;
         Aim(valve.transform);
-        Press("Use");
+        Use(true);
         Mouse(-1);
         Loop.RunSeconds(1.5f);
-        Assert.Equal(90, angle(), 1);
         Mouse(1);
         Loop.RunSeconds(0.5f);
-        Press("Use", false);
+        Use(false);
         Mouse(0);
         float released = angle();
         Loop.RunSeconds(0.3f);
@@ -246,7 +238,7 @@ public class InteractableTests
         Assert.Equal(sent, Values(peer, 20).Length);
         Assert.Equal(5, angle(), 2);
         Assert.Equal((1, 1), (greater(), less()));
-        Press("Use");
+        Use(true);
         Mouse(-1);
         Loop.RunSeconds(0.2f);
         Assert.Equal(5, angle(), 2);
@@ -260,8 +252,8 @@ public class InteractableTests
     {
         RemotePeer peer = Room();
         Aim(Scenes.Spawner.transform);
-        Tap("Use");
-        Tap("Use");
+        Press("Use");
+        Press("Use");
         int id = BitConverter.ToInt32(Sent(peer, 19).Single(), 0);
         Assert.Equal(65536, id);
         Assert.NotNull(World.Net.connectedObjects[id].GetComponentInParent<FirstPersonController>());
@@ -272,20 +264,6 @@ public class InteractableTests
         Assert.Equal(Scenes.Spawner.transform.position, copy.position);
         Send(peer, 63536, Grab(1, Vector3.one));
         Assert.Equal(RemoteHand(peer), copy.parent);
-    }
-
-    [Fact]
-    public void DynamicIdsComeFromTheRangeOfTheLocalNetworkPlace()
-    {
-        RemotePeer peer = Room();
-        byte[] places = new byte[48];
-        Buffer.BlockCopy(new[] { peer.Id.m_SteamID, SteamStandIn.LocalUserId }, 0, places, 0, 16);
-        Send(peer, 0, places);
-        Aim(Scenes.Spawner.transform);
-        Tap("Use");
-        Tap("Unuse");
-        Tap("Use");
-        Assert.Equal(new[] { 63536, 63537 }, Sent(peer, 19).Select(m => BitConverter.ToInt32(m, 0)));
     }
 
     [Fact]

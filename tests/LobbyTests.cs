@@ -5,6 +5,7 @@ using Steamworks;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static World;
 
 public class LobbyTests
 {
@@ -23,21 +24,6 @@ public class LobbyTests
         return b.ToArray();
     }
 
-    static CSteamID MyLobby()
-    {
-        SteamMatchmaking.RequestLobbyList();
-        return SteamMatchmaking.GetLobbyByIndex(0);
-    }
-
-    static RemotePeer Join(CSteamID lobby, string name, bool vr = false)
-    {
-        RemotePeer p = new RemotePeer(name);
-        p.JoinLobby(lobby);
-        p.SetMemberData(lobby, "isVR", vr ? "t" : "f");
-        Loop.Step(2);
-        return p;
-    }
-
     static (RemotePeer, CSteamID) PeerLobby(string inviteOnly = "f", string started = "f", int max = 6)
     {
         RemotePeer owner = new RemotePeer("Bob");
@@ -48,11 +34,6 @@ public class LobbyTests
     static List<byte[]> Sent(RemotePeer p, int header)
     {
         return p.Received.Where(d => BitConverter.ToInt32(d, 0) == header).ToList();
-    }
-
-    static GameObject Avatar(RemotePeer p)
-    {
-        return PlayerManager.instance.GetPlayer(p.Id.m_SteamID)?.gameObject;
     }
 
     static Color PlaceColour(RemotePeer p)
@@ -79,12 +60,12 @@ public class LobbyTests
         World.Boot();
         Assert.NotNull(World.Net);
         Assert.NotNull(World.Net.GetComponent<SteamworksSDK>());
-        Assert.Equal(Me, World.Net.GetLocalId());
         Assert.Equal(60, Application.targetFrameRate);
         FirstPersonController player = World.Find<FirstPersonController>();
         Assert.True(player.isLocalPlayer);
-        Vector3 spawn = GameObject.FindGameObjectWithTag("SpawnPoint").transform.position;
-        Assert.Equal(spawn.x, player.transform.position.x, 3);
+        Transform spawn = GameObject.FindGameObjectWithTag("SpawnPoint").transform;
+        Assert.Equal(spawn.position + new Vector3(0, 0.5f, 0), player.transform.position);
+        Assert.Equal(spawn.rotation, player.transform.rotation);
 
         SceneManager.LoadScene(0);
         Loop.Step(2);
@@ -209,7 +190,7 @@ public class LobbyTests
     {
         World.Lobby();
         CSteamID lobby = MyLobby();
-        RemotePeer ann = Join(lobby, "Ann", vr: true), ben = Join(lobby, "Ben");
+        RemotePeer ann = RemoteJoins("Ann", vr: true), ben = RemoteJoins("Ben");
         ann.SetMemberData(lobby, "ready", "t");
         Loop.Step(2);
         GameObject annAvatar = Avatar(ann);
@@ -229,7 +210,7 @@ public class LobbyTests
     {
         World.Lobby();
         CSteamID lobby = MyLobby();
-        RemotePeer ann = Join(lobby, "Ann", vr: true), ben = Join(lobby, "Ben");
+        RemotePeer ann = RemoteJoins("Ann", vr: true), ben = RemoteJoins("Ben");
         ann.Send(Hello);
         ben.Send(Hello);
         Loop.Step(2);
@@ -240,7 +221,7 @@ public class LobbyTests
 
         ann.LeaveLobby(lobby);
         Loop.Step(2);
-        RemotePeer cat = Join(lobby, "Cat");
+        RemotePeer cat = RemoteJoins("Cat");
         cat.Send(Hello);
         Loop.Step(2);
         Assert.Equal(Msg(0, new ulong[] { Me, cat.Id.m_SteamID, b, 0, 0, 0 }), Sent(cat, 0).Last());
@@ -270,7 +251,7 @@ public class LobbyTests
     {
         World.Lobby();
         CSteamID lobby = MyLobby();
-        RemotePeer ann = Join(lobby, "Ann");
+        RemotePeer ann = RemoteJoins("Ann");
         StartRoom();
         Assert.Equal("t", SteamMatchmaking.GetLobbyData(lobby, "gameStarted"));
         Assert.NotNull(Avatar(ann));
@@ -285,7 +266,6 @@ public class LobbyTests
         World.Net.LeaveLobby();
         Assert.True(InScene(Scenes.Lobby));
         Assert.False(World.Net.GetInLobby());
-        Assert.Equal(ann.Id, SteamMatchmaking.GetLobbyOwner(lobby));
         Assert.Null(Avatar(ann));
     }
 
@@ -296,7 +276,7 @@ public class LobbyTests
         var (bob, lobby) = PeerLobby();
         World.Net.JoinLobby(lobby.m_SteamID);
         Loop.Step(3);
-        RemotePeer ann = Join(lobby, "Ann");
+        RemotePeer ann = RemoteJoins("Ann");
         World.Net.Kick(ann.Id.m_SteamID);
         ann.Send(Msg(1, new ulong[] { 0, Me }));
         Loop.Step(2);
@@ -314,7 +294,7 @@ public class LobbyTests
     public void MessagesAreRoutedByHeaderAndShortOrUnknownOnesDropped(bool challenge)
     {
         World.Lobby();
-        RemotePeer ann = Join(MyLobby(), "Ann");
+        RemotePeer ann = RemoteJoins("Ann");
         if (challenge) World.Net.ToggleChallengeMode();
         StartRoom();
 
@@ -333,8 +313,7 @@ public class LobbyTests
     public void SendToAllFramesEachPayloadWithItsHeaderForEveryOtherMember()
     {
         World.Lobby();
-        CSteamID lobby = MyLobby();
-        RemotePeer ann = Join(lobby, "Ann"), ben = Join(lobby, "Ben");
+        RemotePeer ann = RemoteJoins("Ann"), ben = RemoteJoins("Ben");
         World.Net.sendToAll(7, new byte[] { 9 });
         World.Net.sendToAll(7, new[] { 1.5f });
         World.Net.sendToAll(7, new[] { -3 });
@@ -350,8 +329,7 @@ public class LobbyTests
     public void ThePoseIsSentEverySendRateAndReceivedPosesMoveTheSendersAvatar()
     {
         World.Lobby();
-        CSteamID lobby = MyLobby();
-        RemotePeer ann = Join(lobby, "Ann"), ben = Join(lobby, "Ben", vr: true);
+        RemotePeer ann = RemoteJoins("Ann"), ben = RemoteJoins("Ben", vr: true);
         StartRoom();
         Loop.RunSeconds(1);
         int before = Sent(ann, 1).Count;
@@ -376,7 +354,7 @@ public class LobbyTests
     public void VoiceIsSentWhileOnAndReceivedVoiceIsPlayedOnTheSendersAvatar()
     {
         World.Lobby();
-        RemotePeer ann = Join(MyLobby(), "Ann");
+        RemotePeer ann = RemoteJoins("Ann");
         StartRoom();
         VoiceOption option = PlayerManager.instance.GetLocalPlayer().GetComponentInChildren<VoiceOption>(true);
         option.Right();

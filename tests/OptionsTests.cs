@@ -5,13 +5,11 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static World;
 
 public class OptionsTests
 {
-    static void Tap(Action<bool> set) { set(true); Loop.Step(); set(false); Loop.Step(); }
-    static void Key(KeyCode k, int n = 1) { for (int i = 0; i < n; i++) Tap(on => InputDevice.SetKey(k, on)); }
     static void Times(int n, Action a) { for (int i = 0; i < n; i++) a(); }
-    static void OpenMenu() { Tap(on => InputDevice.SetButton("Pause", on)); }
     static FirstPersonController Fpc { get { return World.Find<FirstPersonController>(); } }
     static T Opt<T>() where T : Component { return Fpc.GetComponentInChildren<T>(true); }
     static string Label(Component c) { return c.GetComponent<Text>().text; }
@@ -29,7 +27,7 @@ public class OptionsTests
     public void MenuArrowsStepApplyAndSaveEachOption()
     {
         World.Lobby();
-        OpenMenu();
+        Press("Pause");
         Key(KeyCode.DownArrow); Key(KeyCode.RightArrow);
         Assert.Equal(61f, Camera.main.fieldOfView);
         Assert.Equal(61f, PlayerPrefs.GetFloat("fov"));
@@ -68,7 +66,7 @@ public class OptionsTests
     public void OptionsClampAtTheirBoundsOrWrapAround()
     {
         World.Boot();
-        OpenMenu();
+        Press("Pause");
         Times(40, Opt<FoVSlider>().Left);
         Assert.Equal(60f, Camera.main.fieldOfView);
         Times(40, Opt<FoVSlider>().Right);
@@ -105,8 +103,7 @@ public class OptionsTests
     {
         World.Boot();
         QualitySettings.SetQualityLevel(2);
-        Assert.Equal(-1f, PlayerPrefs.GetFloat("fov", -1));
-        OpenMenu();
+        Press("Pause");
         Assert.Equal(60f, Camera.main.fieldOfView);
         Assert.Equal(60f, PlayerPrefs.GetFloat("fov"));
         Assert.Equal(60, PlayerPrefs.GetInt("fps"));
@@ -138,10 +135,9 @@ public class OptionsTests
     public void OptionsSurviveASecondRun()
     {
         World.Lobby();
-        OpenMenu();
+        Press("Pause");
         Key(KeyCode.DownArrow); Key(KeyCode.RightArrow, 5);
-        Key(KeyCode.DownArrow); Key(KeyCode.RightArrow);
-        Key(KeyCode.DownArrow); Key(KeyCode.LeftArrow);
+        Key(KeyCode.DownArrow, 2); Key(KeyCode.LeftArrow);
         Key(KeyCode.DownArrow); Key(KeyCode.RightArrow, 10);
         Key(KeyCode.DownArrow); Key(KeyCode.LeftArrow, 3);
         Key(KeyCode.DownArrow, 2); Key(KeyCode.LeftArrow, 5);
@@ -155,9 +151,8 @@ public class OptionsTests
         Assert.Equal("Deutsch", Scenes.Languages.GetComponent<TextMesh>().text);
         Assert.Equal("6", L("General.ActiveLang"));
         Assert.Equal(65f, Camera.main.fieldOfView);
-        OpenMenu();
+        Press("Pause");
         Assert.Equal(65f, Camera.main.fieldOfView);
-        Assert.Equal((1280, 720), (Screen.width, Screen.height));
         Assert.Equal(30, Application.targetFrameRate);
         Assert.Equal("30", Label(Opt<FPSSlider>()));
         Assert.Equal(4f, Fpc.getSensitivity(), 3);

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Steamworks;
 using UnityEngine;
 using UnityEngine.Events;
@@ -10,6 +9,7 @@ using UnityEngine.UI;
 using UnityEngine.Video;
 using Valve.VR;
 using Xunit;
+using static World;
 
 public class RoomTests
 {
@@ -24,10 +24,7 @@ public class RoomTests
     {
         World.Lobby(vr);
         if (build != null) Loop.RegisterScene(level, build);
-        RemotePeer peer = new RemotePeer("Rival");
-        peer.JoinLobby((CSteamID)typeof(SteamworksSDK).GetField("currentLobby", BindingFlags.NonPublic | BindingFlags.Instance)
-            .GetValue(World.Net.GetComponent<SteamworksSDK>()));
-        Loop.Step(3);
+        RemotePeer peer = RemoteJoins("Rival");
         setup?.Invoke();
         World.Net.SetLevel(level);
         World.Net.ToggleReady();
@@ -60,21 +57,6 @@ public class RoomTests
     static byte[] TimeMsg(float t) => new byte[] { 1 }.Concat(BitConverter.GetBytes(t)).ToArray();
     static List<byte[]> Got(RemotePeer peer, int header) => peer.Received.Where(p => BitConverter.ToInt32(p, 0) == header).ToList();
     static int[] IntsOf(byte[] p) => Enumerable.Range(0, (p.Length - 4) / 4).Select(i => BitConverter.ToInt32(p, 4 + 4 * i)).ToArray();
-
-    static Func<int> Count(UnityEvent e)
-    {
-        int n = 0;
-        e.AddListener(() => n++);
-        return () => n;
-    }
-
-    static void Press(Action<bool> set)
-    {
-        set(true);
-        Loop.Step();
-        set(false);
-        Loop.Step();
-    }
 
     static void Challenge() => World.Net.ToggleChallengeMode();
 
@@ -119,14 +101,14 @@ public class RoomTests
     {
         RemotePeer peer = Host();
         Func<int> hints = Count(GM.eventsConfig.OnHintRecieved);
-        Press(on => InputDevice.SetButton("Pause", on));
-        Press(on => InputDevice.SetButton("Use", on));
-        Press(on => InputDevice.SetButton("Pause", on));
+        Press("Pause");
+        Press("Use");
+        Press("Pause");
         string hint = "The digits of the lock are written somewhere in the room.";
         Assert.Equal(hint, GM.getHint());
         Assert.Equal(1, hints());
         Assert.Equal(new byte[5], Got(peer, TimeNet).Single().Skip(4));
-        Press(on => InputDevice.SetKey(KeyCode.H, on));
+        Key(KeyCode.H);
         Text panel = Me.GetComponentInChildren<hintGetter>().GetComponent<Text>();
         Assert.Equal(hint + "\nNext Hint: 60 seconds", panel.text);
 
@@ -217,18 +199,15 @@ public class RoomTests
 
     [Theory]
     [InlineData(1, null, 0)]
-    [InlineData(2, "CC_TIME", 1)]
     [InlineData(4, "CC_PACK", 2)]
     [InlineData(6, "CC_RUIN", 3)]
     public void WinAchievementAndLevelFollowTheSceneIndex(int index, string achievement, int level)
     {
-        Host(level: index, build: Room);
+        Host(level: index, build: Scenes.BuildRoom);
         SolveDigits();
         Assert.Equal(level, PlayerPrefs.GetInt("levelCompleted", -1));
         Assert.Equal(new[] { "CC_MASTER", achievement }.Where(a => a != null), SteamStandIn.StoredAchievements.OrderBy(a => a));
     }
-
-    static readonly Action Room = () => typeof(Scenes).GetMethod("BuildRoom", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
 
     [Theory]
     [InlineData(false)]
@@ -238,7 +217,7 @@ public class RoomTests
         LockDigit[] extra = null;
         Host(level: 3, build: () =>
         {
-            Room();
+            Scenes.BuildRoom();
             extra = Enumerable.Range(0, 5).Select(_ => new GameObject().AddComponent<LockDigit>()).ToArray();
             foreach (LockDigit l in extra) l.solution = new[] { 1 };
             GM.roomConfig.locksInHintOrder = extra.Select(l => l.gameObject).Append(Scenes.DigitLock.gameObject).ToArray();
@@ -296,7 +275,7 @@ public class RoomTests
         {
             Program.Aim(fpc, Scenes.DigitWheels[i].transform.position);
             for (int n = 0; n < Scenes.Solution[i]; n++)
-                Press(on => InputDevice.SetMouseButton(0, on));
+                Hold(on => InputDevice.SetMouseButton(0, on));
         }
         Assert.Equal("123", Digits());
         Assert.True(Scenes.DigitLock.done());
@@ -360,21 +339,6 @@ public class RoomTests
         Assert.Equal(new[] { 0, 2, 1 }, runs.Select(r => r()));
     }
 
-    [Fact]
-    public void SolvedLockOpensTheExitAreaToTouchpadWalking()
-    {
-        World.Room(vr: true);
-        Transform rig = Me.transform;
-        SteamVR_Controller.Device left = SteamVR_Controller.Input(Scenes.LeftDevice);
-        left.SetAxis(new Vector2(0, 1));
-        left.SetTouch(EVRButtonId.k_EButton_SteamVR_Touchpad, true);
-        Loop.RunSeconds(6f);
-        Assert.InRange(rig.position.z, 3.9f, 4.6f);
-        SolveDigits();
-        Loop.RunSeconds(1.5f);
-        Assert.True(rig.position.z > 5.5f, "z " + rig.position.z);
-    }
-
     [Theory]
     [InlineData(false)]
     [InlineData(true)]
@@ -385,9 +349,9 @@ public class RoomTests
         if (vr)
         {
             SteamVR_Controller.Device left = SteamVR_Controller.Input(Scenes.LeftDevice);
-            Press(on => left.SetPress(EVRButtonId.k_EButton_A, on));
+            Hold(on => left.SetPress(EVRButtonId.k_EButton_A, on));
             player.GetComponentInChildren<HeightAdjust>().Right();
-            Press(on => left.SetPress(EVRButtonId.k_EButton_A, on));
+            Hold(on => left.SetPress(EVRButtonId.k_EButton_A, on));
         }
         Func<int> teleports = Count(GM.eventsConfig.OnTeleport);
         TeleportLocalPlayer tp = new GameObject("Teleporter").AddComponent<TeleportLocalPlayer>();

@@ -4,6 +4,7 @@ using UnityEngine.UI;
 using Valve.VR;
 using Valve.VR.InteractionSystem;
 using Xunit;
+using static World;
 using Dev = SteamVR_Controller.Device;
 
 public class VRTests
@@ -17,13 +18,7 @@ public class VRTests
     static GameObject Menu => Rig.GetComponentInChildren<OptionsMenu>(true).GetGameObject();
     static GameObject HintPanel => Rig.GetComponentInChildren<hintGetter>(true).gameObject;
 
-    static void Tap(Dev d, EVRButtonId b)
-    {
-        d.SetPress(b, true);
-        Loop.Step();
-        d.SetPress(b, false);
-        Loop.Step();
-    }
+    static void Tap(Dev d, EVRButtonId b) => Hold(on => d.SetPress(b, on));
 
     static void Press(Dev d, Vector2 axis)
     {

@@ -1,7 +1,9 @@
 using System;
 using System.Linq;
 using System.Reflection;
+using Steamworks;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -10,6 +12,7 @@ using Xunit;
 /// <summary>
 /// Starts each test from a reset world: the engine stand-in, the Steam stand-in and the game's
 /// singletons are cleared, then the example's scenes are registered and scene 0 is loaded.
+/// Also the helpers the tests share: input, event counts and a remote peer joining the lobby.
 /// </summary>
 public static class World
 {
@@ -60,5 +63,54 @@ public static class World
     public static T Find<T>() where T : UnityEngine.Object
     {
         return UnityEngine.Object.FindObjectOfType<T>();
+    }
+
+    /// <summary>Holds a control for the given frames, then lets it go for one frame.</summary>
+    public static void Hold(Action<bool> set, int frames = 1)
+    {
+        set(true);
+        Loop.Step(frames);
+        set(false);
+        Loop.Step();
+    }
+
+    public static void Press(string button) => Hold(on => InputDevice.SetButton(button, on));
+    public static void Key(KeyCode key, int times = 1) { for (int i = 0; i < times; i++) Hold(on => InputDevice.SetKey(key, on)); }
+
+    /// <summary>Counts the event's calls from now on.</summary>
+    public static Func<int> Count(UnityEvent e)
+    {
+        int n = 0;
+        e.AddListener(() => n++);
+        return () => n;
+    }
+
+    /// <summary>The lobby the local user is in, found in a fresh lobby list.</summary>
+    public static CSteamID MyLobby()
+    {
+        SteamMatchmaking.RequestLobbyList();
+        for (int i = 0; ; i++)
+        {
+            CSteamID lobby = SteamMatchmaking.GetLobbyByIndex(i);
+            if (!lobby.IsValid() || Enumerable.Range(0, SteamMatchmaking.GetNumLobbyMembers(lobby))
+                .Any(m => SteamMatchmaking.GetLobbyMemberByIndex(lobby, m).m_SteamID == SteamStandIn.LocalUserId)) return lobby;
+        }
+    }
+
+    /// <summary>A remote desktop or VR player joins the local user's lobby; returns once its avatar is spawned.</summary>
+    public static RemotePeer RemoteJoins(string name, bool vr = false)
+    {
+        CSteamID lobby = MyLobby();
+        RemotePeer peer = new RemotePeer(name);
+        peer.JoinLobby(lobby);
+        peer.SetMemberData(lobby, "isVR", vr ? "t" : "f");
+        Assert.True(Loop.RunUntil(() => Avatar(peer) != null, 1), name + " not spawned");
+        Loop.Step(2);
+        return peer;
+    }
+
+    public static GameObject Avatar(RemotePeer peer)
+    {
+        return PlayerManager.instance.GetPlayer(peer.Id.m_SteamID)?.gameObject;
     }
 }
