@@ -196,6 +196,11 @@ public class DesktopTests
     public void PauseOpensTheMenuWithAFreeCursorAndClosesItBackToTheCrosshair()
     {
         World.Room();
+        Assert.Equal((CursorLockMode.Locked, false), (Cursor.lockState, Cursor.visible));
+        // a remote desktop avatar's controller frees the cursor as it goes; the local look locks it again
+        RemoteJoins("Ann").LeaveLobby(MyLobby());
+        Loop.Step(2);
+        Assert.Equal((CursorLockMode.Locked, false), (Cursor.lockState, Cursor.visible));
         GameObject menu = Fpc.GetComponentInChildren<OptionsMenu>(true).GetGameObject();
         Press("Pause");
         Assert.True(menu.activeSelf);

@@ -159,10 +159,14 @@ public class InteractableTests
         Assert.True(hatch.activeSelf);
         Assert.Equal((1, 1), (greater(), less()));
         Aim(lever.transform);
-        Drag(1, 0.1f);
+        Drag(1, 0.06f);
         float released = lever.linearMapping.value;
         Loop.RunSeconds(0.3f);
+        Assert.InRange(released, 0.5f, 0.85f);
         Assert.True(lever.linearMapping.value > released);
+        Loop.RunSeconds(0.7f);
+        Assert.False(hatch.activeSelf);   // the drift crossed the top, as a received value would
+        Assert.Equal(2, greater());
         float[] sent = Values(peer, 18);
         Assert.Equal(-1, sent[0]);
         Assert.Contains(-2f, sent);
@@ -231,6 +235,7 @@ public class InteractableTests
         Loop.RunSeconds(0.3f);
         Assert.InRange(angle(), 15, released - 5);
         Assert.Equal(angle(), Values(peer, 20).Last(), 2);
+        Assert.Equal(new[] { -999.99f, -989.99f }, Values(peer, 20).Where(v => v < -900));
 
         Send(peer, 20, Floats(-999.99f));
         int sent = Values(peer, 20).Length;

@@ -41,19 +41,6 @@ public class LobbyTests
         return Avatar(p).GetComponentInChildren<NetPlaceTextColor>().GetComponent<MeshRenderer>().material.color;
     }
 
-    static bool InScene(int index)
-    {
-        return Loop.RunUntil(() => SceneManager.GetActiveScene().buildIndex == index && PlayerManager.instance.GetLocalPlayer() != null, 3f);
-    }
-
-    static void StartRoom()
-    {
-        World.Net.SetLevel(Scenes.Room);
-        World.Net.ToggleReady();
-        Assert.True(InScene(Scenes.Room));
-        Loop.Step(2);
-    }
-
     [Fact]
     public void BootMakesTheNetworkManagerOnceAndSpawnsTheLocalPlayer()
     {
@@ -115,12 +102,13 @@ public class LobbyTests
     }
 
     [Theory]
-    [InlineData("invite"), InlineData("started"), InlineData("full")]
+    [InlineData("invite"), InlineData("started"), InlineData("full"), InlineData("starts while joining")]
     public void RefusedJoinsLeaveTheUserOutOfTheLobby(string kind)
     {
         World.Boot();
         var (bob, lobby) = PeerLobby(kind == "invite" ? "t" : "f", kind == "started" ? "t" : "f", kind == "full" ? 1 : 6);
         World.Net.JoinLobby(lobby.m_SteamID);
+        if (kind == "starts while joining") bob.SetLobbyData(lobby, "gameStarted", "t");
         Loop.Step(3);
         Assert.False(World.Net.GetInLobby());
         Assert.Equal(1, SteamMatchmaking.GetNumLobbyMembers(lobby));
@@ -210,6 +198,8 @@ public class LobbyTests
     {
         World.Lobby();
         CSteamID lobby = MyLobby();
+        // a user outside the lobby: its session is refused, so its hello is never read
+        new RemotePeer("Eve").Send(Hello);
         RemotePeer ann = RemoteJoins("Ann", vr: true), ben = RemoteJoins("Ben");
         ann.Send(Hello);
         ben.Send(Hello);
@@ -374,9 +364,24 @@ public class LobbyTests
         ann.Send(Msg(2, new ulong[] { 5 }, new short[5000]));
         ann.Send(Msg(2, new ulong[] { 4 }, new short[4000]));
         ann.Send(Msg(2, new ulong[] { 6 }, new byte[] { 0 }));
+        ann.Send(Msg(2, new ulong[] { 7 }, new short[3000]));
         Loop.Step(2);
         AudioSource voice = Avatar(ann).GetComponent<AudioSource>();
         Assert.True(voice.isPlaying);
         Assert.Equal(5000, voice.clip.samples);
+        Loop.RunSeconds(0.5f);
+        Assert.True(voice.isPlaying);
+        Assert.Equal(3000, voice.clip.samples);
+
+        // back in the lobby scene, whose own voiceChat takes the voice slot
+        World.Net.SetGameStarted(false);
+        Assert.True(InScene(Scenes.Lobby));
+        PlayerManager.instance.GetLocalPlayer().GetComponentInChildren<VoiceOption>(true).Right();
+        count = Sent(ann, 2).Count;
+        Loop.Step(2);
+        Assert.True(Sent(ann, 2).Count > count);
+        ann.Send(Msg(2, new ulong[] { 8 }, new short[2000]));
+        Loop.RunSeconds(0.3f);
+        Assert.Equal(2000, Avatar(ann).GetComponent<AudioSource>().clip.samples);
     }
 }

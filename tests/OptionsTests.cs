@@ -60,6 +60,11 @@ public class OptionsTests
         Assert.True(World.Net.voice && SteamStandIn.VoiceRecording);
         Key(KeyCode.LeftArrow);
         Assert.False(World.Net.voice || SteamStandIn.VoiceRecording);
+
+        // every scene's menu shares the mixer: the room's starts from its initial level too
+        World.StartRoom();
+        Press("Pause");
+        Assert.Equal(-6f, Mixer(), 3);
     }
 
     [Fact]

@@ -220,7 +220,7 @@ public class RoomTests
             Scenes.BuildRoom();
             extra = Enumerable.Range(0, 5).Select(_ => new GameObject().AddComponent<LockDigit>()).ToArray();
             foreach (LockDigit l in extra) l.solution = new[] { 1 };
-            GM.roomConfig.locksInHintOrder = extra.Select(l => l.gameObject).Append(Scenes.DigitLock.gameObject).ToArray();
+            GM.roomConfig.locksInHintOrder = extra.Select(l => l.gameObject).ToArray();   // exactly five, the last counts too
         });
         for (int i = 0; i < 5; i++)
         {

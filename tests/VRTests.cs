@@ -154,6 +154,11 @@ public class VRTests
     public void LeftTouchpadWalksOnAllowedAreasAtTheAdjustedHeight()
     {
         World.Room(vr: true);
+        PlayerPrefs.SetInt("dpadmove", 1);   // the saved walking choice, applied as the menu first opens
+        Tap(L, A);
+        for (int i = 0; i < 3; i++) Press(L, new Vector2(0, -1));
+        for (int i = 0; i < 6; i++) Press(L, new Vector2(-1, 0));
+        Tap(L, A);
         Walk(new Vector2(0.1f, 1), 1);
         Assert.InRange(Rig.position.z, 0.9f, 1.1f);
         Assert.Equal(0, Rig.position.x, 3);
@@ -163,10 +168,9 @@ public class VRTests
         Walk(new Vector2(0, 1), 5);
         Assert.InRange(Rig.position.z, 4, 4.6f);
         Scenes.RoomManager.allowNavArea("Exit");
-        World.Net.heightAdjust = 0.3f;
         Walk(new Vector2(0, 1), 1);
         Assert.True(Rig.position.z > 5);
-        Assert.Equal(0.3f, Rig.position.y, 3);
+        Assert.Equal(-0.6f, Rig.position.y, 3);
     }
 
     [Fact]

@@ -53,11 +53,22 @@ public static class World
     public static void Room(bool vr = false)
     {
         Lobby(vr);
+        StartRoom();
+    }
+
+    /// <summary>The owner picks the room and starts it; returns once the room's player exists.</summary>
+    public static void StartRoom()
+    {
         Net.SetLevel(Scenes.Room);
         Net.ToggleReady();
-        Assert.True(Loop.RunUntil(() => SceneManager.GetActiveScene().buildIndex == Scenes.Room
-            && PlayerManager.instance.GetLocalPlayer() != null, 3f), "room not loaded");
+        Assert.True(InScene(Scenes.Room), "room not loaded");
         Loop.Step(2);
+    }
+
+    /// <summary>Runs frames until the scene of that build index is up with the local player.</summary>
+    public static bool InScene(int index)
+    {
+        return Loop.RunUntil(() => SceneManager.GetActiveScene().buildIndex == index && PlayerManager.instance.GetLocalPlayer() != null, 3f);
     }
 
     public static T Find<T>() where T : UnityEngine.Object
