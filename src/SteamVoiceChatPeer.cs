@@ -30,7 +30,6 @@ public class SteamVoiceChatPeer : MonoBehaviour
 
         packet.Decode();
         queue.Enqueue(packet);
-        Update();
     }
 
     void Update()
