@@ -16,6 +16,15 @@ public class NetPlaceMaterial : MonoBehaviour
         Refresh();
     }
 
+    // The network manager outlives this object, so its hook must not keep calling a destroyed one.
+    private void OnDestroy()
+    {
+        if (Singleton<NetworkManager>.instance)
+        {
+            Singleton<NetworkManager>.instance.networkplacechangedhook.RemoveListener(Refresh);
+        }
+    }
+
 
     /// <summary>
     /// Finds which place slot holds this player and uses the material at that index; materials

@@ -108,7 +108,9 @@ public class NetworkGrabbable : NetworkObject
         bool left = (shortTarget[0] % 2) == 0;
         if (shortTarget[0] < 2) //we are a grab update
         {
-            wrap.grab(gameObject, left);
+            if (wrap){
+                wrap.grab(gameObject, left);
+            }
             myInt.networkGrabbed = true;
             myInt.isDirty = true;
             myInt.StopTouching();

@@ -79,7 +79,7 @@ public class NetworkManager : Singleton<NetworkManager>
     {
         get
         {
-            _latestConnectedObject++;
+            _latestConnectedObject = _latestConnectedObject % maxDynamicObjects + 1;
             return (connectedObjects.Length -1) - (maxDynamicObjects * (myNetworkPlace+1)) + _latestConnectedObject;
         }
     }
@@ -570,7 +570,10 @@ public class NetworkManager : Singleton<NetworkManager>
             if (backend.IsLocalOwner)
             {
                 backend.SetReady(!backend.MyReady);
-                SetGameStarted(true);
+                if (checkAllReady())
+                {
+                    SetGameStarted(true);
+                }
             } else if (readyDelay <= 0)
             {
                 //remote stuff has a small ready delay to try and prevent spam

@@ -217,9 +217,9 @@ public class SteamworksSDK : MonoBehaviour, INetworkSDK {
             bool isPrivate = SteamMatchmaking.GetLobbyData(lobbyId, "inviteOnly").CompareTo("t") == 0;
             bool challengeMode = SteamMatchmaking.GetLobbyData(lobbyId, "challengeMode").CompareTo("t") == 0;
 
-            // Unlike GetLobbies, this uses int.Parse and throws if the level data is empty or not
-            // a number.
-            int level = int.Parse(SteamMatchmaking.GetLobbyData(lobbyId, "level"));
+            // As in GetLobbies, a missing or non-numeric level reads as 0.
+            int level;
+            int.TryParse(SteamMatchmaking.GetLobbyData(lobbyId, "level"), out level);
 
             toreturn.name = name;
             toreturn.lobbyID = lobbyId.m_SteamID;
@@ -271,12 +271,12 @@ public class SteamworksSDK : MonoBehaviour, INetworkSDK {
 
     public void JoinLobby(ulong lobbyId, bool isInvited = false) {
         if (!steamWorking) {
-            members.Clear();
             if (currentLobby != CSteamID.Nil) {
                 // Leaves any current lobby before requesting the new one. This also closes all P2P
                 // sessions.
                 LeaveLobby();
             }
+            members.Clear();
 
             CSteamID desiredLobby = (CSteamID)lobbyId;
 
@@ -293,11 +293,12 @@ public class SteamworksSDK : MonoBehaviour, INetworkSDK {
 
             bool gameStarted = SteamMatchmaking.GetLobbyData(desiredLobby, "gameStarted").CompareTo("t") == 0;
 
-            // A lobby that has already started is skipped with no failure callback, so
-            // steamWorking stays false.
+            // A lobby that has already started is refused, so steamWorking stays false.
             if (!gameStarted) {
                 SteamMatchmaking.JoinLobby(desiredLobby);
                 steamWorking = true;
+            } else {
+                NetworkManager.instance.LobbyJoinFailure();
             }
 
             
@@ -583,13 +584,12 @@ public class SteamworksSDK : MonoBehaviour, INetworkSDK {
 		get {
 			
 			float amnt = 0;
-			float.TryParse(SteamMatchmaking.GetLobbyData(currentLobby, "timeLeft"), out amnt);
+			float.TryParse(SteamMatchmaking.GetLobbyData(currentLobby, "timeLeft"), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out amnt);
 			return amnt;
 			
 		} set {
-			// Written with the current culture's float format and read back the same way with
-			// float.TryParse.
-			SteamMatchmaking.SetLobbyData(currentLobby, "timeLeft", value.ToString());
+			// Written and read in the invariant float format, so every member's locale reads the same value.
+			SteamMatchmaking.SetLobbyData(currentLobby, "timeLeft", value.ToString(System.Globalization.CultureInfo.InvariantCulture));
 		}
 	}
 

@@ -73,6 +73,12 @@ public class InteractableTests
         Assert.Null(cube.parent);
         Assert.Equal(new Vector3(2, 1, 0), cube.position);
         Assert.True(cube.GetComponent<Collider>().enabled);
+
+        // a grab from a sender who has left still updates the object
+        peer.LeaveLobby(MyLobby());
+        Loop.Step(2);
+        Send(peer, 15, Grab(1, Vector3.one));
+        Assert.Equal(Vector3.one, cube.position);
     }
 
     [Fact]
@@ -256,6 +262,8 @@ public class InteractableTests
     public void SpawnerPutsANewItemInTheHandAndPeersMakeTheSameItem()
     {
         RemotePeer peer = Room();
+        // a whole budget of dynamic ids already given out: the next one starts the range again
+        for (int i = 0; i < 2000; i++) _ = World.Net.latestConnectedObject;
         Aim(Scenes.Spawner.transform);
         Press("Use");
         Press("Use");

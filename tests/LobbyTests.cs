@@ -36,6 +36,12 @@ public class LobbyTests
         return p.Received.Where(d => BitConverter.ToInt32(d, 0) == header).ToList();
     }
 
+    static int PlaceListeners()
+    {
+        return ((System.Collections.IList)typeof(UnityEngine.Events.UnityEventBase).GetField("m_Listeners",
+            System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(World.Net.networkplacechangedhook)).Count;
+    }
+
     static Color PlaceColour(RemotePeer p)
     {
         return Avatar(p).GetComponentInChildren<NetPlaceTextColor>().GetComponent<MeshRenderer>().material.color;
@@ -99,6 +105,15 @@ public class LobbyTests
         Loop.Step(2);
         Assert.Equal(1, World.Net.LocalNetworkPlace);
         Assert.Equal(new Color(1, 0, 0), PlaceColour(bob));
+        Assert.Equal(0, World.Net.GetLobbyByID(new RemotePeer("Cat").CreateLobby().m_SteamID).level);
+
+        // joining another lobby closes the sessions with the old one's members
+        World.Net.JoinLobby(PeerLobby().Item2.m_SteamID);
+        Loop.Step(4);
+        bob.Send(Msg(0, new ulong[] { bob.Id.m_SteamID, 0, Me, 0, 0, 0 }));
+        Loop.Step(2);
+        Console.WriteLine("PLACE " + World.Net.LocalNetworkPlace + " owner " + World.Net.GetOwner() + " inlobby " + World.Net.GetInLobby() + " count " + World.Net.GetMemberCount());
+        Assert.Equal(1, World.Net.LocalNetworkPlace);
     }
 
     [Theory]
@@ -113,7 +128,7 @@ public class LobbyTests
         Assert.False(World.Net.GetInLobby());
         Assert.Equal(1, SteamMatchmaking.GetNumLobbyMembers(lobby));
         Assert.False(Scenes.LobbyUI.lobbyPanel.activeSelf);
-        if (kind != "started") Assert.Equal("The lobby could not be joined.", Scenes.LobbyUI.messageText.GetComponent<TextMesh>().text);
+        Assert.Equal("The lobby could not be joined.", Scenes.LobbyUI.messageText.GetComponent<TextMesh>().text);
     }
 
     [Fact]
@@ -178,9 +193,7 @@ public class LobbyTests
     {
         World.Lobby();
         CSteamID lobby = MyLobby();
-        RemotePeer ann = RemoteJoins("Ann", vr: true), ben = RemoteJoins("Ben");
-        ann.SetMemberData(lobby, "ready", "t");
-        Loop.Step(2);
+        RemotePeer ann = RemoteJoins("Ann", vr: true), ben = RemoteJoins("Ben", ready: false);
         GameObject annAvatar = Avatar(ann);
         Assert.Equal(ann.Id.m_SteamID, annAvatar.GetComponent<InteractUse>().getMemberID());
         Assert.Equal("Ann", annAvatar.GetComponentInChildren<playerName>().GetComponent<TextMesh>().text);
@@ -241,13 +254,22 @@ public class LobbyTests
     {
         World.Lobby();
         CSteamID lobby = MyLobby();
-        RemotePeer ann = RemoteJoins("Ann");
+        RemotePeer ann = RemoteJoins("Ann", ready: false);
+        int hooked = PlaceListeners();
+        World.Net.SetLevel(Scenes.Room);
+        World.Net.ToggleReady();
+        Loop.Step(2);
+        Assert.Equal("f", SteamMatchmaking.GetLobbyData(lobby, "gameStarted"));
+        World.Net.ToggleReady();
+        ann.SetMemberData(lobby, "ready", "t");
         StartRoom();
         Assert.Equal("t", SteamMatchmaking.GetLobbyData(lobby, "gameStarted"));
         Assert.NotNull(Avatar(ann));
         World.Net.SetGameStarted(false);
         Assert.True(InScene(Scenes.Lobby));
         Assert.Equal("f", SteamMatchmaking.GetLobbyData(lobby, "gameStarted"));
+        // the destroyed avatars' place colourings no longer listen for place changes
+        Assert.Equal(hooked, PlaceListeners());
 
         World.Net.Kick(ann.Id.m_SteamID);
         Assert.Equal(Msg(1, new ulong[] { 0, ann.Id.m_SteamID }), ann.Received.Last());

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Steamworks;
 using UnityEngine;
@@ -173,10 +174,16 @@ public class RoomTests
         Func<int> wins = Count(GM.eventsConfig.OnVictory);
         Assert.True(GM.requestNewHint());
         Loop.RunSeconds(6f);
+        // the owner's locale writes the minutes taken; a member with another locale reads them back
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         SolveDigits();
+        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         Assert.Equal(1, wins());
         Assert.Equal(1, World.Net.hintsUsed);
         Assert.InRange(World.Net.timeLeft, 0.09f, 0.12f);
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        Assert.InRange(World.Net.timeLeft, 0.09f, 0.12f);
+        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         Assert.Equal(1, PlayerPrefs.GetInt("levelCompleted", -1));
         Assert.Contains("CC_TIME", SteamStandIn.StoredAchievements);
         Assert.DoesNotContain("CC_MASTER", SteamStandIn.SetAchievements);

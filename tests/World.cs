@@ -108,13 +108,14 @@ public static class World
         }
     }
 
-    /// <summary>A remote desktop or VR player joins the local user's lobby; returns once its avatar is spawned.</summary>
-    public static RemotePeer RemoteJoins(string name, bool vr = false)
+    /// <summary>A remote desktop or VR player joins the local user's lobby, ready unless told otherwise; returns once its avatar is spawned.</summary>
+    public static RemotePeer RemoteJoins(string name, bool vr = false, bool ready = true)
     {
         CSteamID lobby = MyLobby();
         RemotePeer peer = new RemotePeer(name);
         peer.JoinLobby(lobby);
         peer.SetMemberData(lobby, "isVR", vr ? "t" : "f");
+        peer.SetMemberData(lobby, "ready", ready ? "t" : "f");
         Assert.True(Loop.RunUntil(() => Avatar(peer) != null, 1), name + " not spawned");
         Loop.Step(2);
         return peer;
