@@ -112,7 +112,11 @@ public class FirstPersonController : MonoBehaviour, IPlayer
 
 	private void OnDisable()
     {
-        m_MouseLook.SetCursorLock(false);
+        // Only the local player holds the cursor; a remote avatar going away leaves it alone.
+        if (isLocalPlayer)
+        {
+            m_MouseLook.SetCursorLock(false);
+        }
     }
 
     // Use this for initialization

@@ -101,7 +101,10 @@ public class GameManager : Singleton<GameManager>
 	private void Start()
 	{
 		UpdateContents();
-        Singleton<LocalizationManager>.instance.myEvents.OnChange.AddListener(UpdateContents);
+		if (Singleton<LocalizationManager>.instance)
+		{
+			Singleton<LocalizationManager>.instance.myEvents.OnChange.AddListener(UpdateContents);
+		}
 
 		StartCoroutine(checkLocks());
 	}
@@ -193,8 +196,8 @@ public class GameManager : Singleton<GameManager>
 			}
 
 			// Reads hintsUsed even on non-owners, where it is whatever the network manager already
-			// holds.
-			if (Singleton<NetworkManager>.instance.hintsUsed <= 0)
+			// holds; with no network manager no hint can have been taken.
+			if (!Singleton<NetworkManager>.instance || Singleton<NetworkManager>.instance.hintsUsed <= 0)
             {
 				Singleton<AchievementManager>.instance.setAchievement("CC_MASTER");
             }
@@ -232,7 +235,7 @@ public class GameManager : Singleton<GameManager>
 	IEnumerator loadVicScene()
 	{
 		yield return new WaitForSeconds(sceneConfig.sceneLoadDelay);
-		if (Singleton<NetworkManager>.instance.IsLocalOwner())
+		if (Singleton<NetworkManager>.instance && Singleton<NetworkManager>.instance.IsLocalOwner())
 		{
 			Singleton<NetworkManager>.instance.SetGameStarted(false);
 		}
@@ -250,7 +253,7 @@ public class GameManager : Singleton<GameManager>
 	IEnumerator loadDefScene()
 	{
 		yield return new WaitForSeconds(4f);
-		if (Singleton<NetworkManager>.instance.IsLocalOwner())
+		if (Singleton<NetworkManager>.instance && Singleton<NetworkManager>.instance.IsLocalOwner())
 		{
 			Singleton<NetworkManager>.instance.SetGameStarted(false);
 		}

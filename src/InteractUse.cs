@@ -283,6 +283,7 @@ public class InteractUse : MonoBehaviour, IInputReceiver, IPlayer
         {
             if (grabbingObj != null)
             {
+                GripReleased(); // a grip use of the dropped object ends with it
                 myDevice = myHand.controller;
                 // Controller velocity is passed on, so letting go throws the object.
                 grabbingObj.StopGrabbing(myDevice.velocity, myDevice.angularVelocity);

@@ -133,9 +133,9 @@ public class InteractableObject : InteractableGeneric
             rb.velocity = velocity;
             rb.angularVelocity = angularVelocity;
             
-            // This needs currentGrabObj from an earlier local grab. It is read before being
-            // cleared.
-            networkScript.sendRelease(currentGrabObj, currentGrabObj.GetComponentInParent<handFinder>().isLeft);
+            // currentGrabObj is read before being cleared; with no holder, as in StartGrabbing, the
+            // release is sent as not left.
+            networkScript.sendRelease(currentGrabObj, currentGrabObj != null && currentGrabObj.GetComponentInParent<handFinder>().isLeft);
             currentGrabObj = null;
         }
     }

@@ -55,8 +55,8 @@ public class InteractableUsable : InteractableGeneric
 
     public void networkUse(bool newState)
     {
-        // The incoming state matches the local one. If TriggerOnNetworkDesync is set and the state
-        // is true, the off and on events are replayed, so OnUse fires twice.
+        // The incoming state matches the local one. If TriggerOnNetworkDesync is set, the reverse
+        // and then the normal events are replayed, so OnUse fires twice.
         if (newState == state)
         {
             if (TriggerOnNetworkDesync && newState)
@@ -67,6 +67,15 @@ public class InteractableUsable : InteractableGeneric
 
                 state = true;
                 OnTrueState.Invoke();
+            }
+            else if (TriggerOnNetworkDesync)
+            {
+                state = true;
+                OnTrueState.Invoke();
+                OnUse.Invoke();
+
+                state = false;
+                OnFalsState.Invoke();
             }
         }
         else

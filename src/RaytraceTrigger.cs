@@ -17,7 +17,11 @@ public class RaytraceTrigger : MonoBehaviour
     private void OnDisable()
     {
         StopAllCoroutines();
+        // The stopped waits never reach their end, so their targets are freed here.
+        foreach (LookTriggerEvents ev in pending) { ev.waitingfordelay = false; }
+        pending.Clear();
     }
+    List<LookTriggerEvents> pending = new List<LookTriggerEvents>();
     Transform mainCam;
     void Start()
     {
@@ -46,6 +50,7 @@ public class RaytraceTrigger : MonoBehaviour
                         if (!myEvents.waitingfordelay)
                         {
                             myEvents.waitingfordelay = true;
+                            pending.Add(myEvents);
                             StartCoroutine(delayedTrigger(myEvents.delay, myEvents));
                         }
                     }
@@ -75,5 +80,6 @@ public class RaytraceTrigger : MonoBehaviour
             }
         }
         ev.waitingfordelay = false;
+        pending.Remove(ev);
     }
 }

@@ -73,6 +73,11 @@ public class InteractableTests
         Assert.Null(cube.parent);
         Assert.Equal(new Vector3(2, 1, 0), cube.position);
         Assert.True(cube.GetComponent<Collider>().enabled);
+
+        int n = Sent(peer, 15).Length;   // held and let go with no holder, sent as not left
+        Scenes.Grabbable.StartGrabbing(null);
+        Scenes.Grabbable.StopGrabbing();
+        Assert.Equal(new short[] { 1, 3 }, Codes(peer, 15).Skip(n));
     }
 
     [Fact]
@@ -306,7 +311,8 @@ public class InteractableTests
     public void LookTriggersFireOnceAndOnlyAfterTheirDelayWhileLookedAt()
     {
         World.Boot();
-        new GameObject("Gaze").AddComponent<RaytraceTrigger>().UseMask = ~0;
+        RaytraceTrigger ray = new GameObject("Gaze").AddComponent<RaytraceTrigger>();
+        ray.UseMask = ~0;
         Vector3 gaze = Camera.main.transform.position + Camera.main.transform.forward * 2, away = gaze + Vector3.right * 3;
         LookTriggerEvents now = Target<LookTriggerEvents>(gaze), later = Target<LookTriggerEvents>(away);
         later.delay = 0.5f;
@@ -320,6 +326,9 @@ public class InteractableTests
         Loop.RunSeconds(0.6f);
         Assert.Equal((1, 0), (nowFired(), laterFired()));
         (now.transform.position, later.transform.position) = (away + Vector3.up, gaze);
+        Loop.RunSeconds(0.3f);
+        ray.enabled = false;   // the pending wait is dropped; the target can be waited on again
+        ray.enabled = true;
         Loop.RunSeconds(2);
         Assert.Equal(1, laterFired());
     }

@@ -198,24 +198,27 @@ public class RoomTests
     }
 
     [Theory]
-    [InlineData(1, null, 0)]
-    [InlineData(4, "CC_PACK", 2)]
-    [InlineData(6, "CC_RUIN", 3)]
-    public void WinAchievementAndLevelFollowTheSceneIndex(int index, string achievement, int level)
+    [InlineData(1, null, 0, false)]
+    [InlineData(4, "CC_PACK", 2, false)]
+    [InlineData(6, "CC_RUIN", 3, false)]
+    [InlineData(2, "CC_TIME", 1, true)]
+    public void WinAchievementAndLevelFollowTheSceneIndex(int index, string achievement, int level, bool noNetwork)
     {
         Host(level: index, build: Scenes.BuildRoom);
+        if (noNetwork) { UnityEngine.Object.Destroy(World.Net); Loop.Step(); }   // the room goes on with no network manager
         SolveDigits();
         Assert.Equal(level, PlayerPrefs.GetInt("levelCompleted", -1));
         Assert.Equal(new[] { "CC_MASTER", achievement }.Where(a => a != null), SteamStandIn.StoredAchievements.OrderBy(a => a));
     }
 
     [Theory]
-    [InlineData(false)]
-    [InlineData(true)]
-    public void FiveLocksInHintOrderWithoutAHintGiveSkilled(bool hintBetween)
+    [InlineData(false, false)]
+    [InlineData(true, false)]
+    [InlineData(false, true)]
+    public void FiveLocksInHintOrderWithoutAHintGiveSkilled(bool hintBetween, bool noLanguages)
     {
         LockDigit[] extra = null;
-        Host(level: 3, build: () =>
+        Host(level: 3, setup: () => { if (noLanguages) { UnityEngine.Object.Destroy(LocalizationManager.instance.gameObject); Loop.Step(); } }, build: () =>
         {
             Scenes.BuildRoom();
             extra = Enumerable.Range(0, 5).Select(_ => new GameObject().AddComponent<LockDigit>()).ToArray();

@@ -70,12 +70,14 @@ public class VRTests
         World.Room(vr: true);
         Transform hand = Hand(false);
         InteractableObject cube = Scenes.Grabbable;
+        cube.isUsable = true;   // the grip uses it while held
         Touch(hand, cube);
         Assert.True(Outlined(cube));
         R.SetPress(Trigger, true);
         Loop.Step();
         Assert.Same(hand, cube.transform.parent);
         Assert.False(Outlined(cube));
+        R.SetPress(Grip, true);
 
         Touch(hand, Scenes.Key);
         Assert.False(Outlined(Scenes.Key));
@@ -87,6 +89,7 @@ public class VRTests
         Assert.False(rb.isKinematic);
         Assert.Equal(new Vector3(0, 2, 3), rb.velocity);
         Assert.Equal(new Vector3(1, 0, 0), rb.angularVelocity);
+        R.SetPress(Grip, false);   // the use ended with the drop, so the hand touches again
         Loop.RunSeconds(0.1f);
         Assert.True(Outlined(Scenes.Key));
     }
