@@ -42,6 +42,7 @@ public class FadeInSound : MonoBehaviour
             currentTime += Time.deltaTime;
             if (currentTime > duration)
             {
+                myAC.volume = targetVolume;
                 // Resets the timer so Trigger can fade again, still starting from originalVolume.
                 currentTime = 0;
                 triggered = false;

@@ -35,8 +35,8 @@ public class QualitySlider : MonoBehaviour {
 			int temp = QualitySettings.antiAliasing;
 			QualitySettings.SetQualityLevel(value, true);
 			QualitySettings.antiAliasing = temp;
-        	valueText.text = textValues[value];
 		}
+		valueText.text = textValues[value];
 	}
 
 	public void Left() {

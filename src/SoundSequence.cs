@@ -31,6 +31,7 @@ public class SoundSequence : MonoBehaviour
         if (singleUse && currentClip != 0)
             return;
         currentClip = 0;
+        StopAllCoroutines();
         StartCoroutine(startNext());
         OnStart.Invoke();
     }
@@ -55,10 +56,10 @@ public class SoundSequence : MonoBehaviour
     }
 
     /// <summary>
-    /// Editor reset: resizes delays to match audioClips, keeping the existing values and padding
-    /// with zeros.
+    /// Editor validation: resizes delays to match audioClips, keeping the existing values and
+    /// padding with zeros.
     /// </summary>
-    void Reset()
+    void OnValidate()
     {
         if (useCustomDelays && delays.Length != audioClips.Length)
         {

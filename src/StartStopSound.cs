@@ -45,6 +45,7 @@ public class StartStopSound : MonoBehaviour
     public void Stop()
     {
         myAC.Stop();
+        StopAllCoroutines();
         // Looping is turned off so the stop clip plays once.
         myAC.loop = false;
         if (stopSounds.Length > 0)

@@ -19,11 +19,10 @@ public class UnityVolumeSlider : MonoBehaviour {
 		myMixer.GetFloat(floatName, out defaultValue);
 		
 		int read = PlayerPrefs.GetInt(floatName, -1);
-		// -1 means no saved value: full volume (10) is stored, and the mixer and label keep their
-		// current state.
+		// -1 means no saved value: full volume (10) is shown, set and stored.
 		if(read == -1)
 		{
-			PlayerPrefs.SetInt(floatName, value);
+			updateVolume();
 		}
 		else
 		{

@@ -224,6 +224,10 @@ public class ComponentTests
         Assert.True(src.clip.name == "loop" && src.isPlaying);
         ss.Stop();
         Assert.False(src.isPlaying || src.loop);
+        // Stopped before the start clip ends, the pending loop clip must not play.
+        ss.StartPlay(); ss.Stop();
+        Loop.RunSeconds(0.7f);
+        Assert.False(src.isPlaying);
     }
 
     [Fact]

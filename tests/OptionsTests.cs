@@ -118,6 +118,7 @@ public class OptionsTests
         Assert.Equal(5, QualitySettings.GetQualityLevel());
         Assert.Equal(0f, Mixer());
         Assert.Equal(10, PlayerPrefs.GetInt("VoiceVolume"));
+        Assert.Equal("10", Label(Opt<UnityVolumeSlider>()));
         Assert.Equal(1f, Bus);
         Assert.Equal("10", Label(Opt<VolumeSlider>()));
     }
