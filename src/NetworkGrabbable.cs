@@ -21,7 +21,7 @@ public class NetworkGrabbable : NetworkObject
         colls = GetComponentsInChildren<Collider>();
         rb = GetComponent<Rigidbody>();
         floatSize = 12 * sizeof(float);
-        shortSize = 2;// sizeof(short);
+        shortSize = sizeof(short);
         dataBytesSize = shortSize + floatSize;
         setID();
     }

@@ -153,7 +153,7 @@ public class NetworkManager : Singleton<NetworkManager>
         }
         if (backend == null)
         {
-            backend = gameObject.AddComponent<SteamworksSDK>() as INetworkSDK;
+            backend = gameObject.AddComponent<SteamworksSDK>();
         }
     }
 

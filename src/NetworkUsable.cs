@@ -7,7 +7,7 @@ public class NetworkUsable : NetworkObject
     void Start()
     {
         myInt = GetComponent<InteractableUsable>();
-        shortSize = 2;// sizeof(short);
+        shortSize = sizeof(short);
 
         setID();
     }

@@ -35,18 +35,18 @@ public class voiceChat : NetworkObject {
 					recording = true;
 					SteamUser.StartVoiceRecording();
 				}
-				uint nato = 0;
-				byte[] toint = new byte[10000];
+				uint bytesCaptured = 0;
+				byte[] voiceBuffer = new byte[10000];
 				ulong[] origIndex = { mypacketID };
 				// The counter goes up every frame, including silent frames, so receivers get a
 				// continuous ordered sequence.
 				mypacketID++;
-				EVoiceResult result = SteamUser.GetVoice(true, toint, (uint)toint.Length, out nato);
-				if (result == EVoiceResult.k_EVoiceResultOK && nato > 0) {
-					byte[] sendData = new byte[8 * origIndex.Length + nato];
+				EVoiceResult result = SteamUser.GetVoice(true, voiceBuffer, (uint)voiceBuffer.Length, out bytesCaptured);
+				if (result == EVoiceResult.k_EVoiceResultOK && bytesCaptured > 0) {
+					byte[] sendData = new byte[8 * origIndex.Length + bytesCaptured];
 					Buffer.BlockCopy(origIndex, 0, sendData, 0, 8 * origIndex.Length);
-					Buffer.BlockCopy(toint, 0, sendData, 8 * origIndex.Length, (int)nato);
-					toint = null;
+					Buffer.BlockCopy(voiceBuffer, 0, sendData, 8 * origIndex.Length, (int)bytesCaptured);
+					voiceBuffer = null;
 					// Passed true, which the data sending path treats as unreliable.
 					sendUpdate(sendData, true);
 				}
@@ -55,7 +55,7 @@ public class voiceChat : NetworkObject {
 					byte[] silenceByte = { 0 };
 					Buffer.BlockCopy(origIndex, 0, sendData, 0, 8 * origIndex.Length);
 					Buffer.BlockCopy(silenceByte, 0, sendData, 8 * origIndex.Length, 1);
-					toint = null;
+					voiceBuffer = null;
 					sendUpdate(sendData, true);
 				}
 			} else {
@@ -65,7 +65,7 @@ public class voiceChat : NetworkObject {
 		}
 	}
 
-	private IEnumerator testRoutine(ulong senderid, byte[] origmsg) {
+	private IEnumerator receiveVoice(ulong senderid, byte[] origmsg) {
 		
 			byte[] dest = new byte[32000];
 			uint bytesnew = 0;
@@ -102,6 +102,6 @@ public class voiceChat : NetworkObject {
 
 	public override void parse(ulong senderid, byte[] msg)
 	{
-		StartCoroutine(testRoutine(senderid, msg));
+		StartCoroutine(receiveVoice(senderid, msg));
 	}
 }
