@@ -111,7 +111,7 @@ namespace Steamworks
         /// <summary>Only packets from users whose session was accepted are available.</summary>
         public static bool IsP2PPacketAvailable(out uint pcubMsgSize, int nChannel = 0)
         {
-            int i = SteamStandIn.Readable(nChannel);
+            int i = SteamStandIn.IndexOfReadable(nChannel);
             pcubMsgSize = i < 0 ? 0 : (uint)SteamStandIn.Incoming[i].data.Length;
             return i >= 0;
         }
@@ -119,7 +119,7 @@ namespace Steamworks
         /// <summary>Takes the next packet on the channel; one that does not fit is dropped (false).</summary>
         public static bool ReadP2PPacket(byte[] pubDest, uint cubDest, out uint pcubMsgSize, out CSteamID psteamIDRemote, int nChannel = 0)
         {
-            int i = SteamStandIn.Readable(nChannel);
+            int i = SteamStandIn.IndexOfReadable(nChannel);
             pcubMsgSize = 0;
             psteamIDRemote = CSteamID.Nil;
             if (i < 0) return false;

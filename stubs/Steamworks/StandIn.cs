@@ -123,7 +123,7 @@ namespace Steamworks
             return true;
         }
 
-        internal static int Readable(int channel)
+        internal static int IndexOfReadable(int channel)
         {
             return Incoming.FindIndex(p => p.channel == channel && Accepted.Contains(p.from));
         }

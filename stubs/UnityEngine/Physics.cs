@@ -30,7 +30,7 @@ namespace UnityEngine
 
         internal Vector3 WorldScale()
         {
-            Vector3 s = new Vector3(1, 1, 1);
+            Vector3 s = Vector3.one;
             for (Transform t = transform; t != null; t = t.parent)
             {
                 Vector3 l = t.localScale;
@@ -54,7 +54,7 @@ namespace UnityEngine
     public class BoxCollider : Collider
     {
         internal Vector3 center { get; set; }
-        public Vector3 size { get; set; } = new Vector3(1, 1, 1);
+        public Vector3 size { get; set; } = Vector3.one;
 
         internal override void GetBox(out Vector3 min, out Vector3 max)
         {
@@ -116,7 +116,7 @@ namespace UnityEngine
             const float eps = 1e-4f;
             Vector3 bmin, bmax;
             GetBox(out bmin, out bmax);
-            float[] min = Physics.A(bmin), max = Physics.A(bmax), move = Physics.A(motion);
+            float[] min = Physics.ToArray(bmin), max = Physics.ToArray(bmax), move = Physics.ToArray(motion);
             List<Collider> obstacles = new List<Collider>();
             foreach (Collider c in Object.FindObjectsOfType<Collider>())
             {
@@ -134,7 +134,7 @@ namespace UnityEngine
                 {
                     Vector3 cmin, cmax;
                     c.GetBox(out cmin, out cmax);
-                    float[] omin = Physics.A(cmin), omax = Physics.A(cmax);
+                    float[] omin = Physics.ToArray(cmin), omax = Physics.ToArray(cmax);
                     bool overlapOthers = true;
                     for (int k = 0; k < 3; k++)
                     {
@@ -163,10 +163,10 @@ namespace UnityEngine
                     float[] p = new float[3];
                     for (int k = 0; k < 3; k++) p[k] = (min[k] + max[k]) * 0.5f;
                     p[axis] = normal > 0f ? min[axis] : max[axis];
-                    hits.Add(new ControllerColliderHit { collider = hitCol, point = Physics.V(p) });
+                    hits.Add(new ControllerColliderHit { collider = hitCol, point = Physics.ToVector(p) });
                 }
             }
-            Vector3 moved = Physics.V(move);
+            Vector3 moved = Physics.ToVector(move);
             transform.position = transform.position + moved;
             grounded = (flags & CollisionFlags.Below) != 0;
             float dt = Time.deltaTime;
@@ -214,8 +214,7 @@ namespace UnityEngine
         static bool Cast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask, QueryTriggerInteraction qti)
         {
             hitInfo = new RaycastHit();
-            Vector3 dirV = direction.normalized;
-            float[] o = A(origin), dir = A(dirV);
+            float[] o = ToArray(origin), dir = ToArray(direction.normalized);
             float best = maxDistance;
             bool found = false;
             foreach (Collider c in Object.FindObjectsOfType<Collider>())
@@ -224,7 +223,7 @@ namespace UnityEngine
                 if (c.isTrigger && qti == QueryTriggerInteraction.Ignore) continue;
                 Vector3 bmin, bmax;
                 c.GetBox(out bmin, out bmax);
-                float[] min = A(bmin), max = A(bmax);
+                float[] min = ToArray(bmin), max = ToArray(bmax);
                 float tEnter = float.NegativeInfinity, tExit = float.PositiveInfinity;
                 int enterAxis = -1;
                 bool miss = false;
@@ -244,7 +243,7 @@ namespace UnityEngine
                 if (miss || tEnter < 0f || tEnter > tExit || tEnter > best) continue;
                 float[] n = new float[3];
                 n[enterAxis] = dir[enterAxis] > 0f ? -1f : 1f;
-                Vector3 normal = V(n);
+                Vector3 normal = ToVector(n);
                 best = tEnter;
                 found = true;
                 hitInfo = new RaycastHit { normal = normal, collider = c };
@@ -252,8 +251,8 @@ namespace UnityEngine
             return found;
         }
 
-        internal static float[] A(Vector3 v) { return new[] { v.x, v.y, v.z }; }
-        internal static Vector3 V(float[] a) { return new Vector3(a[0], a[1], a[2]); }
+        internal static float[] ToArray(Vector3 v) { return new[] { v.x, v.y, v.z }; }
+        internal static Vector3 ToVector(float[] a) { return new Vector3(a[0], a[1], a[2]); }
 
         internal static bool Within(Transform t, Transform root)
         {
@@ -307,8 +306,8 @@ namespace UnityEngine
                     if (ra != null && ReferenceEquals(ra, rb)) continue;
                     bool trigger = a.isTrigger || b.isTrigger;
                     if (trigger ? !(Moving(a) || Moving(b)) : !(ra != null && !ra.isKinematic || rb != null && !rb.isKinematic)) continue;
-                    Vector3 ai = mins[i], bi = maxs[i], aj = mins[j], bj = maxs[j];
-                    bool overlap = ai.x < bj.x && aj.x < bi.x && ai.y < bj.y && aj.y < bi.y && ai.z < bj.z && aj.z < bi.z;
+                    Vector3 minA = mins[i], maxA = maxs[i], minB = mins[j], maxB = maxs[j];
+                    bool overlap = minA.x < maxB.x && minB.x < maxA.x && minA.y < maxB.y && minB.y < maxA.y && minA.z < maxB.z && minB.z < maxA.z;
                     if (overlap) now[new Pair { a = a, b = b }] = trigger;
                 }
             }

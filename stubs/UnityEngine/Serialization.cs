@@ -209,8 +209,7 @@ namespace UnityEngine
         public static object FromJson(string json, Type type)
         {
             object obj = Serialization.New(type);
-            obj = Read(Parse(json), type, obj);
-            return obj;
+            return Read(Parse(json), type, obj);
         }
 
         /// <summary>Writes the JSON's values into the object's serialized fields; absent keys leave fields as they are.</summary>
