@@ -34,8 +34,8 @@ public class ComponentTests
     {
         World.Boot();
         Random.InitState(1);
-        AudioSource a1 = null, a2 = null, fade = null, ss = null;
-        var amb = Make<AmbienceSwitcher>(c => { c.amb1 = a1 = Src(c); c.amb2 = a2 = Src(new GameObject().transform, 0.5f); c.interval = c.duration = Vector2.one; c.transitionDuration = 1; });
+        AudioSource amb1 = null, amb2 = null, fade = null, ss = null;
+        var amb = Make<AmbienceSwitcher>(c => { c.amb1 = amb1 = Src(c); c.amb2 = amb2 = Src(new GameObject().transform, 0.5f); c.interval = c.duration = Vector2.one; c.transitionDuration = 1; });
         var fader = Make<FadeInSound>(c => { fade = Src(c, 0); c.duration = 1; c.targetVolume = 1; c.delay = 0.5f; });
         AudioClip[] clips = { Clip("a", 0.5f), Clip("b", 1), Clip("c", 1) };
         int started = 0, ended = 0;
@@ -54,13 +54,13 @@ public class ComponentTests
         startStop.Stop();
         Assert.True(ss.clip == clips[0] && !ss.loop && ss.isPlaying);
         Loop.RunSeconds(0.6f);
-        Near(0.9f, fade.volume); Near(0.6f, a1.volume);
+        Near(0.9f, fade.volume); Near(0.6f, amb1.volume);
         Assert.False(ss.isPlaying);
         Loop.RunSeconds(0.7f);
         Assert.True(fade.volume > 0.95f && !fader.enabled && ended == 1);
-        Near(0.01f, a1.volume, 0.001f); Near(0.05f, a2.volume, 0.001f);
+        Near(0.01f, amb1.volume, 0.001f); Near(0.05f, amb2.volume, 0.001f);
         Loop.RunSeconds(2.2f);
-        Near(1, a1.volume, 0.001f); Near(0.5f, a2.volume, 0.001f);
+        Near(1, amb1.volume, 0.001f); Near(0.5f, amb2.volume, 0.001f);
 
         // Only hits from an InteractableObject sound.
         int hits = 0;

@@ -60,7 +60,7 @@ public class LobbyTests
         Assert.Equal(spawn.position + new Vector3(0, 0.5f, 0), player.transform.position);
         Assert.Equal(spawn.rotation, player.transform.rotation);
 
-        SceneManager.LoadScene(0);
+        SceneManager.LoadScene(Scenes.Lobby);
         Loop.Step(2);
         Assert.Single(UnityEngine.Object.FindObjectsOfType<NetworkManager>());
     }
@@ -86,7 +86,7 @@ public class LobbyTests
     public void ListsAndJoinsARemoteLobbyAndAdoptsTheOwnersPlaces()
     {
         World.Boot();
-        var (bob, lobby) = PeerLobby();
+        var (bob, _) = PeerLobby();
         bool listed = false;
         World.Net.myEvents.OnLobbyListInfo.AddListener(() => listed = true);
         World.Net.RefreshList();
@@ -112,7 +112,6 @@ public class LobbyTests
         Loop.Step(4);
         bob.Send(Msg(0, new ulong[] { bob.Id.m_SteamID, 0, Me, 0, 0, 0 }));
         Loop.Step(2);
-        Console.WriteLine("PLACE " + World.Net.LocalNetworkPlace + " owner " + World.Net.GetOwner() + " inlobby " + World.Net.GetInLobby() + " count " + World.Net.GetMemberCount());
         Assert.Equal(1, World.Net.LocalNetworkPlace);
     }
 

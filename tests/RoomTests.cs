@@ -170,7 +170,7 @@ public class RoomTests
     [Fact]
     public void WinRaisesVictoryRecordsHintsAndMinutesAndReturnsAfterTheDelay()
     {
-        RemotePeer peer = Host();
+        Host();
         Func<int> wins = Count(GM.eventsConfig.OnVictory);
         Assert.True(GM.requestNewHint());
         Loop.RunSeconds(6f);
@@ -281,7 +281,7 @@ public class RoomTests
         RemotePeer peer = Host();
         FirstPersonController fpc = Me.GetComponent<FirstPersonController>();
         Func<int> wins = Count(GM.eventsConfig.OnVictory);
-        for (int i = 0; i < 3; i++)
+        for (int i = 0; i < Scenes.Solution.Length; i++)
         {
             Program.Aim(fpc, Scenes.DigitWheels[i].transform.position);
             for (int n = 0; n < Scenes.Solution[i]; n++)
