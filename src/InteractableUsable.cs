@@ -56,29 +56,12 @@ public class InteractableUsable : InteractableGeneric
     public void networkUse(bool newState)
     {
         // The incoming state matches the local one. If TriggerOnNetworkDesync is set, the reverse
-        // and then the normal events are replayed, so OnUse fires twice.
-        if (newState == state)
+        // state is applied first and then the incoming one, so OnUse fires twice.
+        if (newState == state && TriggerOnNetworkDesync)
         {
-            if (TriggerOnNetworkDesync && newState)
-            {
-                state = false;
-                OnFalsState.Invoke();
-                OnUse.Invoke();
-
-                state = true;
-                OnTrueState.Invoke();
-            }
-            else if (TriggerOnNetworkDesync)
-            {
-                state = true;
-                OnTrueState.Invoke();
-                OnUse.Invoke();
-
-                state = false;
-                OnFalsState.Invoke();
-            }
+            networkUse(!newState);
         }
-        else
+        if (newState != state)
         {
             state = newState;
             if (state)

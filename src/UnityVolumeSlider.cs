@@ -20,15 +20,11 @@ public class UnityVolumeSlider : MonoBehaviour {
 		
 		int read = PlayerPrefs.GetInt(floatName, -1);
 		// -1 means no saved value: full volume (10) is shown, set and stored.
-		if(read == -1)
-		{
-			updateVolume();
-		}
-		else
+		if(read != -1)
 		{
 			value = read;
-			updateVolume();
 		}
+		updateVolume();
     }
 
 	void setMixer()
